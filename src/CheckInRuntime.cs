@@ -1,0 +1,58 @@
+using BelveNex.Base.Core;
+using BelveNex.Plugins.Runtime;
+using BelveNex.Plugins.SharePoint.Activities.SharePoint;
+using BelveNex.Plugins.SharePoint.Binders.SharePoint;
+using BelveNex.Plugins.SharePoint.Runtime.Types;
+using System;
+
+namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
+{
+    [ActivityRuntime(Executes = typeof(CheckInActivity))]
+    public class CheckInRuntime : SharePointRuntime
+    {
+        /// <summary>
+        /// Checks in a file with a comment and check-in type; the type is passed on as its enum
+        /// name string.
+        /// </summary>
+        protected override void ExecuteStep(ExecuteArgs arg)
+        {
+            AmlParam param = arg.Parameters;
+
+            CheckInBinder _binder = ((RuntimeEventArgs)arg).Binder as CheckInBinder;
+
+            var source = _binder.Source;
+            var fileUrl = _binder.RURL;
+            var comment = _binder.Comment;
+            var checkinType = _binder.CheckinType.ToString();
+
+            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointCheckIn1, new object[] { fileUrl });
+            var sharePointServer = base.GetSharePointServer(_binder);
+            Progress = 30;
+
+            try
+            {
+                var sharePoint = base.GetISharePoint(sharePointServer);
+                ThreadExecution.Execute(() =>
+                {
+                    sharePoint.CheckIn(source, fileUrl, comment, checkinType);
+
+                }, this);
+            }
+            catch (AmAbortException)
+            {
+                throw;
+            }
+            catch (Exception ex)
+            {
+                ErrorArgs errorArgs = new ErrorArgs()
+                {
+                    Activity = Resources.Plugins.SharePoint.R.ActivityLabelSharePointCheckIn,
+                    Url = sharePointServer.SiteURL,
+                };
+                GetException(ex, errorArgs);
+            }
+
+            base.Progress = 90;
+        }
+    }
+}

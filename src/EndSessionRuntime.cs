@@ -1,0 +1,30 @@
+using System;
+using BelveNex.Plugins.Runtime;
+using BelveNex.Plugins.SharePoint.Activities.SharePoint;
+
+namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
+{
+    [ActivityRuntime(Executes = typeof(EndSessionActivity))]
+    public class EndSessionRuntime : ActivityRuntime
+    {
+        /// <summary>
+        /// Removes the named session's settings; later activities can no longer use that name.
+        /// </summary>
+        protected override void ExecuteStep(ExecuteArgs args)
+        {
+            AmlParam param = args.Parameters;
+
+            BelveNex.Plugins.SharePoint.Binders.SharePoint.EndSessionBinder _binder = ((RuntimeEventArgs)args).Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.EndSessionBinder;
+
+            String _sessionName = _binder.SessionName;
+
+            Progress = 30;
+
+            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointEndSession, new object[] { _sessionName });
+
+            Action.Sessions.Remove(_sessionName);
+
+            Progress = 60;
+        }
+    }
+}

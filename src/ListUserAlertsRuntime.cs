@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using BelveNex.Plugins.Runtime;
+using BelveNex.Plugins.SharePoint.Activities.SharePoint;
+using BelveNex.Plugins.SharePoint.Actions;
+using BelveNex.Plugins.SharePoint.Binders.SharePoint;
+using BelveNex.Plugins.SharePoint.Server2013;
+using BelveNex.Plugins.Types;
+using BelveNex.Resources.Plugins.SharePoint;
+
+namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
+{
+	[ActivityRuntime(Executes = typeof(ListUserAlertsActivity))]
+	public class ListUserAlertsRuntime : SharePointRuntime
+	{
+		protected override void ExecuteStep(ExecuteArgs arg)
+		{
+			ListUserAlertsBinder binder =
+				arg.Binder as ListUserAlertsBinder;
+			string DStable = binder.RResultDataset;
+			
+			Log(R.ActivityRunningSharePointListUserAlerts,
+			    new object[] { binder.RUser, DStable });
+			Progress = 30;
+			
+			// Starts as an empty list so the dataset can still be built if the call fails and
+			// GetException does not throw.
+			List<UserAlertDatasetConstruct> auditResults =
+				new List<UserAlertDatasetConstruct>();
+			try
+			{
+				ISharePointServer sharePoint =
+					new SharePointServer2013();
+				string userEmail = string.Empty;
+				string userLogin = string.Empty;
+				if (binder.UserFilter == UserAlertFilter.Login)
+					userLogin = binder.User;
+				else
+					userEmail = binder.User;
+
+				// The lambda replaces auditResults, so the result is read only after Execute
+				// returns.
+				ThreadExecution.Execute(
+					() => auditResults = sharePoint.ListUserAlerts(
+						binder.SiteURL, userLogin, userEmail), this);
+			}
+			catch (AmAbortException)
+			{
+				throw;
+			}
+			catch (Exception ex)
+			{
+				ErrorArgs error = new ErrorArgs();
+				// This error label names the audit-log step, not the alert-listing step.
+				error.Activity =
+					R.ActivityLabelSharePointListAuditLogs;
+				error.Url = binder.SiteURL;
+				GetException(ex, error);
+			}
+
+			// Columns come from the construct type; the CreateRow arguments below must follow that
+			// column order.
+			DataSet DS = new DataSet(
+				typeof(UserAlertDatasetConstruct)
+			);
+
+			foreach (UserAlertDatasetConstruct audit in auditResults)			
+				DS.Rows.Add(DS.CreateRow(
+
+					audit.AlertFrequency,
+					audit.AlertType,
+					audit.AlwaysNotify,
+					audit.DeliveryChannels,
+					audit.EventType,
+					audit.Filter,
+					audit.ID,
+					audit.Item,
+					audit.ItemID,
+					audit.List,
+					audit.ListID,
+					audit.Status,
+					audit.Title,
+					audit.User
+				));
+
+			// The dataset is created even when no alerts came back, giving an empty table.
+			CreateDataset(DStable, DS);
+			Progress = 90;
+		}
+	}
+}

@@ -1,0 +1,46 @@
+using System;
+using BelveNex.Plugins.Runtime;
+using BelveNex.Plugins.SharePoint.Activities.SharePoint;
+using BelveNex.Plugins.SharePoint.Constructs;
+using BelveNex.Plugins.SharePoint.Serializable;
+using r = BelveNex.Resources.Plugins.SharePoint.R;
+using BelveNex.Plugins.SharePoint.Binders.SharePoint;
+
+namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
+{
+	/// <summary>
+	/// Runs the Suspend Workflow activity for the workflow instance ID taken from the binder.
+	/// </summary>
+	[ActivityRuntime(Executes = typeof(SuspendWorkflowActivity))]
+    public class SuspendWorkflowRuntime : SharePointRuntime
+    {
+        protected override void ExecuteStep(ExecuteArgs arg)
+        {
+            var binder = (arg as RuntimeEventArgs).Binder as SuspendWorkflowBinder;
+
+            Log(r.ActivityRunningSharePointSuspendWorkflow, binder.RInstanceID);
+
+            var server = GetSharePointServer(binder);
+            Progress = 30;
+
+
+            try
+            {
+                var sharePoint = GetISharePoint(server);
+                ThreadExecution.Execute(() =>
+                    {
+                        sharePoint.SuspendWorkflow(binder.RInstanceID);
+                    }, this);
+            }
+            catch (AmAbortException) { throw; }
+            catch (Exception ex)
+            {
+                var details = new ErrorArgs() { Activity = r.ActivityLabelSharePointSuspendWorkflow, ID = binder.InstanceID, Url = server.SiteURL };
+                GetException(ex, details);
+            }
+
+            Progress = 90;
+        }
+    }
+
+}

@@ -1,0 +1,46 @@
+using System;
+using BelveNex.Plugins.Runtime;
+using BelveNex.Plugins.SharePoint.Activities.SharePoint;
+using BelveNex.Plugins.SharePoint.Constructs;
+using BelveNex.Plugins.SharePoint.Serializable;
+using r = BelveNex.Resources.Plugins.SharePoint.R;
+using BelveNex.Plugins.SharePoint.Binders.SharePoint;
+
+namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
+{
+	/// <summary>
+	/// Runs the Terminate Workflow activity for the workflow instance ID taken from the binder.
+	/// </summary>
+	[ActivityRuntime(Executes = typeof(TerminateWorkflowActivity))]
+    public class TerminateWorkflowRuntime : SharePointRuntime
+    {
+        protected override void ExecuteStep(ExecuteArgs arg)
+        {
+            var binder = (arg as RuntimeEventArgs).Binder as TerminateWorkflowBinder;
+
+            Log(r.ActivityRunningSharePointTerminateWorkflow, binder.RInstanceID);
+
+            var server = GetSharePointServer(binder);
+            Progress = 30;
+
+
+            try
+            {
+                var sharePoint = GetISharePoint(server);
+                ThreadExecution.Execute(() =>
+                    {
+                        sharePoint.TerminateWorkflow(binder.RInstanceID);
+                    }, this);
+            }
+            catch (AmAbortException) { throw; }
+            catch (Exception ex)
+            {
+                var details = new ErrorArgs() { Activity = r.ActivityLabelSharePointTerminateWorkflow, ID = binder.InstanceID, Url = server.SiteURL };
+                GetException(ex, details);
+            }
+
+            Progress = 90;
+        }
+    }
+
+}
