@@ -5,7 +5,6 @@ using BelveNex.Plugins.SharePoint.Binders.SharePoint;
 using BelveNex.Plugins.SharePoint.Constructs;
 using BelveNex.Plugins.Runtime;
 using BelveNex.Plugins.SharePoint;
-using BelveNex.Plugins.SharePoint.Logging;
 using BelveNex.Resources.Plugins.SharePoint;
 using BelveNex.Plugins.SharePoint.Activities.SharePoint;
 

@@ -8,7 +8,6 @@ using BelveNex.Plugins.SharePoint.Activities.SharePoint;
 using BelveNex.Plugins.SharePoint.Binders.SharePoint;
 using BelveNex.Plugins.SharePoint.Constructs;
 using BelveNex.Plugins.SharePoint.Core;
-using BelveNex.Plugins.SharePoint.Helpers;
 using BelveNex.Plugins.SharePoint.Server2013;
 
 namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint

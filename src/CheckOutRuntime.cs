@@ -1,8 +1,6 @@
-using BelveNex.Base.Core;
 using BelveNex.Plugins.Runtime;
 using BelveNex.Plugins.SharePoint.Activities.SharePoint;
 using BelveNex.Plugins.SharePoint.Binders.SharePoint;
-using BelveNex.Plugins.SharePoint.Runtime.Types;
 using System;
 
 namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint

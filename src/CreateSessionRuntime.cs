@@ -30,9 +30,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 
             // Which credentials are kept depends on server type and auth mode; in the other cases
             // they remain empty strings.
-            if (serverType == ServerType.MOSS)
+            if (serverType == ServerType.ObjectModel)
             {
-                if (_binder.ObjAuthMode == ObjectModelAuthMode.Impersonate || _binder.ObjAuthMode == ObjectModelAuthMode.UserCredentials)
+                if (_binder.ObjAuthMode == ObjectModelAuthMode.CredentialsWithKdc || _binder.ObjAuthMode == ObjectModelAuthMode.UseCredentials)
                 {
                     authUserName = _binder.RUserName;
                     authPassword = _binder.RUserPassword;
@@ -46,7 +46,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             }
             else
             {
-                if (_binder.WebAuthMode != WebServiceAuthMode.Anonymous)
+                if (_binder.WebAuthMode != WebServiceAuthMode.UseDefaultCreds)
                 {
                     authUserName = _binder.RUserName;
                     authPassword = _binder.RUserPassword;
@@ -67,7 +67,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             var proxy = new Constructs.ProxyConstruct();
             proxy.Type = _binder.ProxyType;
             // Windows default proxy settings are stored as no proxy.
-            if (proxy.Type == ProxyType.UseWindowsDefaults)
+            if (proxy.Type == ProxyType.SystemDefault)
             {
                 proxy.Type = ProxyType.None;
             }

@@ -3,7 +3,6 @@ using System;
 using BelveNex.Plugins.Runtime;
 using BelveNex.Plugins.SharePoint.Activities.SharePoint;
 using BelveNex.Plugins.SharePoint.Constructs;
-using BelveNex.Plugins.SharePoint.Serializable;
 using r = BelveNex.Resources.Plugins.SharePoint.R;
 using BelveNex.Plugins.SharePoint.Binders.SharePoint;
 

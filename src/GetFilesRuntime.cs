@@ -1,7 +1,5 @@
 using BelveNex.Plugins.SharePoint.Constructs;
-using BelveNex.Plugins.SharePoint.Runtime.Types;
 using System;
-using BelveNex.Base.Core;
 using BelveNex.Plugins.Types;
 using BelveNex.Plugins.Runtime;
 

@@ -1,8 +1,6 @@
 using BelveNex.Plugins.SharePoint.Constructs;
-using BelveNex.Plugins.SharePoint.Runtime.Types;
 using System;
 using System.Collections.Generic;
-using BelveNex.Base.Core;
 using BelveNex.Plugins.Types;
 using BelveNex.Plugins.Runtime;
 

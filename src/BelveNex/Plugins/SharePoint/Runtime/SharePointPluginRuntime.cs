@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using BelveNex.Plugins.Runtime;
-using BelveNex.Plugins.SharePoint.Runtime.Types;
 using BelveNex.Plugins.SharePoint.Constructs;
 
 namespace BelveNex.Plugins.SharePoint.Runtime
