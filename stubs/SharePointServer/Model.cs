@@ -12,6 +12,8 @@ namespace SharePointServer
         public DateTime Created = DateTime.Now;
         public List<SpList> Lists = new List<SpList>();
         public List<Web> Webs = new List<Web>();
+        public bool UniquePermissions = true;
+        public List<Assignment> Assignments = new List<Assignment>();
     }
 
     public partial class SpList
@@ -23,6 +25,8 @@ namespace SharePointServer
         public DateTime Created = DateTime.Now, Modified = DateTime.Now;
         public List<Field> Fields = new List<Field>();
         public List<Item> Items = new List<Item>();
+        public bool UniquePermissions;
+        public List<Assignment> Assignments = new List<Assignment>();
     }
 
     public partial class Field
@@ -38,5 +42,17 @@ namespace SharePointServer
         public string Author, Editor, Folder;
         public DateTime Created = DateTime.Now, Modified = DateTime.Now;
         public Dictionary<string, object> Values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        public bool UniquePermissions;
+        public List<Assignment> Assignments = new List<Assignment>();
+    }
+
+    /// <summary>
+    /// The roles that a principal (a login, or "group:" and a group's ID) has at a site, list or
+    /// item; a scope without unique permissions inherits its parent's.
+    /// </summary>
+    public partial class Assignment
+    {
+        public string Principal;
+        public List<string> Roles = new List<string>();
     }
 }

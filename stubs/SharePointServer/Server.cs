@@ -115,11 +115,9 @@ namespace SharePointServer
         {
             var web = new Web { Path = path, Title = title, Description = description, WebTemplate = template, Language = language };
             web.Lists.Add(NewList(web, "Documents", "", "DocumentLibrary", 1));
-            InitWeb(web);
+            web.Assignments.Add(new Assignment { Principal = user, Roles = { "Full Control" } });
             return web;
         }
-
-        partial void InitWeb(Web web);
 
         public SpList NewList(Web web, string title, string description, string template, int baseType)
         {
@@ -127,11 +125,8 @@ namespace SharePointServer
             list.RootFolder = web.Path + (baseType == 1 ? "/" : "/Lists/") + Regex.Replace(title, "[^A-Za-z0-9]", "");
             foreach (var name in new[] { "ID", "Title", "Created", "Modified", "Author", "Editor" })
                 list.Fields.Add(new Field { InternalName = name, Title = name, Type = name == "ID" ? "Counter" : name == "Title" ? "Text" : name.StartsWith("C") || name.StartsWith("M") ? "DateTime" : "User" });
-            InitList(list);
             return list;
         }
-
-        partial void InitList(SpList list);
 
         /// <summary>The site whose path is given, searched through the subsites; null when none is.</summary>
         public Web FindWeb(string path, Web web = null)
