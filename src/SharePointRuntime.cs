@@ -214,8 +214,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                                             args.Role);
             }
 
-            // When a name-in-use message matches but Title, Group and Role are all empty, no
-            // branch throws and the method returns without raising anything.
             if (message.Contains("the specified name is already in use") || message.Contains("please choose another title"))
             {
                 if (!string.IsNullOrEmpty(args.Title))
@@ -237,7 +235,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                                                 args.Role);
                 }
             }
-            else
+
             {
                 if (message.Contains("the method or operation is not implemented"))
                 {
