@@ -55,9 +55,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             {
                 var args = new ErrorArgs();
                 args.Title = title;
-                // This reuses the UpdateList activity label, so the error text names the
-                // list-update activity.
-                args.Activity = R.ActivityLabelSharePointUpdateList;
+                args.Activity = R.ActivityLabelSharePointUpdateListItem;
                 args.Url = server.SiteURL;
 
                 GetException(ex, args);

@@ -1,53 +1,58 @@
 using System;
 using System.Collections.Generic;
-using BelveNex.Plugins.SharePoint.Actions;
 using BelveNex.Plugins.SharePoint.Constructs;
-using BelveNex.Plugins.SharePoint.Datasets;
 using BelveNex.Plugins.Types;
-using BelveNex.Utilities.v10.Filter;
 
 namespace BelveNex.Plugins.SharePoint.Client
 {
     public partial class ObjectModelClient
     {
-        public void CreateList(ListConstruct list)
+        private static string ListPath(string title)
         {
-            throw new NotImplementedException();
+            return "_api/web/lists/GetByTitle('" + Escape(title) + "')";
         }
 
+        public void CreateList(ListConstruct list)
+        {
+            Request("POST", "_api/web/lists", list);
+        }
+
+        /// <summary>Blank NewTitle and Description keep the current ones; RemoveColumns names the columns to drop, separated by commas.</summary>
         public void UpdateList(ListConstruct list)
         {
-            throw new NotImplementedException();
+            Request("POST", ListPath(list.Title), list);
         }
 
         public void DeleteList(string title)
         {
-            throw new NotImplementedException();
+            Request("DELETE", ListPath(title));
         }
 
         public List<FieldConstruct> DescribeList(string title)
         {
-            throw new NotImplementedException();
+            return Request("GET", ListPath(title) + "/fields").ToObject<List<FieldConstruct>>();
         }
 
+        /// <summary>A column for each field that the view's ViewFields name (else each field of the list) and a row for each item it returns.</summary>
         public DataSet GetListItems(string title, string caml)
         {
-            throw new NotImplementedException();
+            return ToDataSet(Request("GET", ListPath(title) + "/items?ViewXml=" + Uri.EscapeDataString(caml ?? "")));
         }
 
         public void AddListItem(string title, List<CellDataConstruct> cells)
         {
-            throw new NotImplementedException();
+            Request("POST", ListPath(title) + "/items", new { Cells = cells });
         }
 
         public void UpdateListItem(string title, string id, List<CellDataConstruct> cells)
         {
-            throw new NotImplementedException();
+            Request("POST", ListPath(title) + "/items(" + Uri.EscapeDataString(id ?? "") + ")", new { Cells = cells });
         }
 
+        /// <summary>Removes the items whose ID is among the comma-separated ids, within the items that the view returns.</summary>
         public void RemoveListItem(string title, string ids, string caml)
         {
-            throw new NotImplementedException();
+            Request("POST", ListPath(title) + "/items/delete", new { Ids = ids, ViewXml = caml });
         }
     }
 }

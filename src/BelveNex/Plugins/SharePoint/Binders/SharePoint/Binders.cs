@@ -556,7 +556,7 @@ namespace BelveNex.Plugins.SharePoint.Binders.SharePoint
         public string List { get; set; }
         public string RList { get; set; }
         public string NewTitle { get; set; }
-        public string QuickLaunch { get; set; }
+        public bool QuickLaunch { get; set; }
         public string RemoveColumns { get; set; }
     }
 
