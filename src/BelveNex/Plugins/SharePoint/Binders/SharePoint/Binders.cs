@@ -47,7 +47,7 @@ namespace BelveNex.Plugins.SharePoint.Binders.SharePoint
 
     public class AddListItemBinder : SessionControlBinder
     {
-        public List<CellDataConstruct> DataList { get; set; }
+        public List<CellDataConstruct> DataList { get; set; } = new List<CellDataConstruct>();
         public string List { get; set; }
         public string RList { get; set; }
     }
@@ -152,7 +152,7 @@ namespace BelveNex.Plugins.SharePoint.Binders.SharePoint
         public bool EnableAttachments { get; set; }
         public bool EnableFolderCreate { get; set; }
         public bool EnableVersioning { get; set; }
-        public List<ColumnConstruct> FieldList { get; set; }
+        public List<ColumnConstruct> FieldList { get; set; } = new List<ColumnConstruct>();
         public QuickLaunchOption LaunchOption { get; set; }
         public string List { get; set; }
         public string RList { get; set; }
@@ -298,8 +298,8 @@ namespace BelveNex.Plugins.SharePoint.Binders.SharePoint
         public string ExcludeRegularExpression { get; set; }
         public bool HasIfNewerThan { get; set; }
         public bool HasIfOlderThan { get; set; }
-        public DateTimeBinder IfNewerThan { get; set; }
-        public DateTimeBinder IfOlderThan { get; set; }
+        public DateTimeBinder IfNewerThan { get; set; } = new DateTimeBinder();
+        public DateTimeBinder IfOlderThan { get; set; } = new DateTimeBinder();
         public bool IncludeSubFolders { get; set; }
         public bool IsOverwrite { get; set; }
         public string LocalFiles { get; set; }
@@ -516,7 +516,7 @@ namespace BelveNex.Plugins.SharePoint.Binders.SharePoint
         public string ResultVariable { get; set; }
         public string RWorkflowName { get; set; }
         public string WorkflowName { get; set; }
-        public List<Parameter> WorkflowParameters { get; set; }
+        public List<Parameter> WorkflowParameters { get; set; } = new List<Parameter>();
         public WorkflowType WorkflowType { get; set; }
         public string RResultVariable { get; set; }
     }
@@ -562,7 +562,7 @@ namespace BelveNex.Plugins.SharePoint.Binders.SharePoint
 
     public class UpdateListItemBinder : SessionControlBinder
     {
-        public List<CellDataConstruct> DataList { get; set; }
+        public List<CellDataConstruct> DataList { get; set; } = new List<CellDataConstruct>();
         public string ID { get; set; }
         public string RID { get; set; }
         public string List { get; set; }
@@ -617,13 +617,13 @@ namespace BelveNex.Plugins.SharePoint.Binders.SharePoint
 
     public class UploadFilesBinder : SessionControlBinder
     {
-        public AttributesBinder AttributesBinder { get; set; }
+        public AttributesBinder AttributesBinder { get; set; } = new AttributesBinder();
         public string ExcludeMask { get; set; }
         public string ExcludeRegularExpression { get; set; }
         public bool HasIfNewerThan { get; set; }
         public bool HasIfOlderThan { get; set; }
-        public DateTimeBinder IfNewerThan { get; set; }
-        public DateTimeBinder IfOlderThan { get; set; }
+        public DateTimeBinder IfNewerThan { get; set; } = new DateTimeBinder();
+        public DateTimeBinder IfOlderThan { get; set; } = new DateTimeBinder();
         public bool IncludeSubFolders { get; set; }
         public bool IsOverwrite { get; set; }
         public string LocalFiles { get; set; }
