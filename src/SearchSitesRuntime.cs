@@ -64,9 +64,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             catch (Exception ex)
             {
                 ErrorArgs error = new ErrorArgs();
-                // The error uses the get sites label, not a search label, so messages from this
-                // step read as get sites.
-                error.Activity = R.ActivityLabelSharePointGetSites;
+                error.Activity = R.ActivityLabelSharePointSearchSites;
                 error.Url = construct.SiteURL;
 
                 GetException(ex, error);
