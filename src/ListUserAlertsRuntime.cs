@@ -51,9 +51,8 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 			catch (Exception ex)
 			{
 				ErrorArgs error = new ErrorArgs();
-				// This error label names the audit-log step, not the alert-listing step.
 				error.Activity =
-					R.ActivityLabelSharePointListAuditLogs;
+					R.ActivityLabelSharePointListUserAlerts;
 				error.Url = binder.SiteURL;
 				GetException(ex, error);
 			}

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using BelveNex.Plugins.SharePoint.Client;
 using BelveNex.Plugins.SharePoint.Constructs;
 
 namespace BelveNex.Plugins.SharePoint.Server2013
@@ -51,41 +54,56 @@ namespace BelveNex.Plugins.SharePoint.Server2013
         public string User { get; set; }
     }
 
+    /// <summary>
+    /// The server-side jobs over the plug-in's one request helper, on the site URL's "_admin/" calls
+    /// with the process's default credentials.
+    /// </summary>
     public class SharePointServer2013 : ISharePointServer
     {
+        private static ObjectModelClient Client(string siteUrl)
+        {
+            return new ObjectModelClient(new ServerConstruct { SiteURL = siteUrl, Proxy = new ProxyConstruct() });
+        }
+
+        private static string Alert(string alertId, string userLogin, string userEmail)
+        {
+            return "_admin/alerts" + (alertId == null ? "" : "('" + Uri.EscapeDataString(alertId) + "')")
+                + "?login=" + Uri.EscapeDataString(userLogin ?? "") + "&email=" + Uri.EscapeDataString(userEmail ?? "");
+        }
+
         public void BackupSite(string siteUrl, string backupFile)
         {
-            throw new System.NotImplementedException();
+            File.WriteAllBytes(backupFile, Client(siteUrl).Send("GET", "_admin/backup", null));
         }
 
         public void RestoreSite(string siteUrl, string restoreUrl, string backupFile, string contentDatabase, bool overwrite)
         {
-            throw new System.NotImplementedException();
+            Client(siteUrl).Send("POST", "_admin/restore?url=" + Uri.EscapeDataString(restoreUrl ?? "") + "&overwrite=" + overwrite, File.ReadAllBytes(backupFile));
         }
 
         public List<AuditConstruct> ListSiteAuditLogs(string siteUrl)
         {
-            throw new System.NotImplementedException();
+            return Client(siteUrl).Request("GET", "_admin/audit").ToObject<List<AuditConstruct>>();
         }
 
         public void CreateUserAlert(string siteUrl, UserAlertConstruct alert)
         {
-            throw new System.NotImplementedException();
+            Client(siteUrl).Request("POST", "_admin/alerts", alert);
         }
 
         public void UpdateUserAlert(string siteUrl, string alertId, UserAlertConstruct alert)
         {
-            throw new System.NotImplementedException();
+            Client(siteUrl).Request("POST", Alert(alertId, alert.UserLogin, alert.UserEmail), alert);
         }
 
         public void DeleteUserAlert(string siteUrl, string alertId, string userLogin, string userEmail)
         {
-            throw new System.NotImplementedException();
+            Client(siteUrl).Request("DELETE", Alert(alertId, userLogin, userEmail));
         }
 
         public List<UserAlertDatasetConstruct> ListUserAlerts(string siteUrl, string userLogin, string userEmail)
         {
-            throw new System.NotImplementedException();
+            return Client(siteUrl).Request("GET", Alert(null, userLogin, userEmail)).ToObject<List<UserAlertDatasetConstruct>>();
         }
     }
 }
