@@ -74,7 +74,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             {
                 ISharePoint sharePoint = GetISharePoint(construct);
                 ThreadExecution.Execute(() => 
-                 instanceID = sharePoint.StartWorkflow(binder.WorkflowType, binder.WorkflowName, listTitle, itemID, initiationData), 
+                 instanceID = sharePoint.StartWorkflow(binder.WorkflowType, binder.RWorkflowName, listTitle, itemID, initiationData), 
                  this);
             }
             catch (AmAbortException)
