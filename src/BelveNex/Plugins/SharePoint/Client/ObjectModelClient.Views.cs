@@ -1,10 +1,7 @@
-using System;
 using System.Collections.Generic;
-using BelveNex.Plugins.SharePoint.Actions;
+using System.IO;
 using BelveNex.Plugins.SharePoint.Constructs;
 using BelveNex.Plugins.SharePoint.Datasets;
-using BelveNex.Plugins.Types;
-using BelveNex.Utilities.v10.Filter;
 
 namespace BelveNex.Plugins.SharePoint.Client
 {
@@ -12,42 +9,63 @@ namespace BelveNex.Plugins.SharePoint.Client
     {
         public List<ViewDataset> GetViews(string list)
         {
-            throw new NotImplementedException();
+            return Request("GET", ViewsPath(list)).ToObject<List<ViewDataset>>();
         }
 
         public void AddView(string list, ViewConstruct view)
         {
-            throw new NotImplementedException();
+            Request("POST", ViewsPath(list), view);
         }
 
         public void UpdateView(string list, string view, UpdateViewConstruct update)
         {
-            throw new NotImplementedException();
+            Request("POST", ViewPath(list, view), update);
         }
 
         public void DeleteView(string list, string view)
         {
-            throw new NotImplementedException();
+            Request("DELETE", ViewPath(list, view));
         }
 
         public List<AttachmentDataset> GetAttachments(string list, string itemId)
         {
-            throw new NotImplementedException();
+            return Request("GET", AttachmentsPath(list, itemId)).ToObject<List<AttachmentDataset>>();
         }
 
         public void AddAttachment(string localFile, string list, string itemId, bool overwrite)
         {
-            throw new NotImplementedException();
+            Send("POST", AttachmentsPath(list, itemId) + "/add(FileName='" + Escape(Path.GetFileName(localFile)) + "')?overwrite=" + (overwrite ? "true" : "false"),
+                File.ReadAllBytes(localFile));
         }
 
         public void DeleteAttachment(string name, string list, string itemId)
         {
-            throw new NotImplementedException();
+            Request("DELETE", AttachmentPath(name, list, itemId));
         }
 
         public void DownloadAttachment(string destinationFile, string name, string list, string itemId)
         {
-            throw new NotImplementedException();
+            File.WriteAllBytes(destinationFile, Send("GET", AttachmentPath(name, list, itemId) + "/$value", null));
+        }
+
+        private static string ViewsPath(string list)
+        {
+            return "_api/web/lists/GetByTitle('" + Escape(list) + "')/views";
+        }
+
+        private static string ViewPath(string list, string view)
+        {
+            return ViewsPath(list) + "/GetByTitle('" + Escape(view) + "')";
+        }
+
+        private static string AttachmentsPath(string list, string itemId)
+        {
+            return "_api/web/lists/GetByTitle('" + Escape(list) + "')/items(" + Escape(itemId) + ")/AttachmentFiles";
+        }
+
+        private static string AttachmentPath(string name, string list, string itemId)
+        {
+            return AttachmentsPath(list, itemId) + "('" + Escape(name) + "')";
         }
     }
 }
