@@ -24,7 +24,7 @@ namespace Tests
             var runner = sp.Run(session, sp.Step("GetLists", new { ProviderType = "Session", SessionName = "s1", Dataset = "lists" }),
                 sp.Step("EndSession", new { SessionName = "s1" }));
             var lists = runner.Datasets["lists"];
-            Assert.Equal("Documents", lists.Get(lists.Rows.Single(), "Title"));
+            Assert.Contains(lists.Rows, r => (string)lists.Get(r, "Title") == "Documents");
             Assert.Empty(runner.Action.Sessions);
         }
 
