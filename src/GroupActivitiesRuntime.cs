@@ -167,9 +167,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             {
                 ErrorArgs args = new ErrorArgs();
                 args.Group = title;
-                // This uses the create-role label, not a group label, so a failure here is
-                // reported under that label.
-                args.Activity = R.ActivityLabelSharePointCreateRole;
+                args.Activity = R.ActivityLabelSharePointCreateGroup;
                 args.Url = server.SiteURL;
                 GetException(ex, args);
             }

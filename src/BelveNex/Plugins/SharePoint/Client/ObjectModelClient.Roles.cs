@@ -1,10 +1,6 @@
-using System;
 using System.Collections.Generic;
 using BelveNex.Plugins.SharePoint.Actions;
 using BelveNex.Plugins.SharePoint.Constructs;
-using BelveNex.Plugins.SharePoint.Datasets;
-using BelveNex.Plugins.Types;
-using BelveNex.Utilities.v10.Filter;
 
 namespace BelveNex.Plugins.SharePoint.Client
 {
@@ -12,32 +8,49 @@ namespace BelveNex.Plugins.SharePoint.Client
     {
         public List<RoleConstruct> GetRoles()
         {
-            throw new NotImplementedException();
+            return Request("GET", "_api/web/roledefinitions").ToObject<List<RoleConstruct>>();
         }
 
         public void CreateRole(RoleConstruct role)
         {
-            throw new NotImplementedException();
+            Request("POST", "_api/web/roledefinitions", role);
         }
 
+        /// <summary>The role found by its current name takes the construct's values; a blank new name keeps the current one.</summary>
         public void UpdateRole(string roleName, RoleConstruct role)
         {
-            throw new NotImplementedException();
+            Request("POST", RolePath(roleName), new { Name = string.IsNullOrWhiteSpace(role.Name) ? roleName : role.Name, role.Description, role.Permissions, role.Order });
         }
 
         public void DeleteRole(string roleName)
         {
-            throw new NotImplementedException();
+            Request("DELETE", RolePath(roleName));
+        }
+
+        private static string RolePath(string roleName)
+        {
+            return "_api/web/roledefinitions/getbyname('" + Escape(roleName) + "')";
         }
 
         public void AddPermission(PermissionConstruct permission)
         {
-            throw new NotImplementedException();
+            Request("POST", AssignmentsPath(permission) + "addroleassignment", permission);
         }
 
         public void RemovePermission(PermissionConstruct permission)
         {
-            throw new NotImplementedException();
+            Request("POST", AssignmentsPath(permission) + "removeroleassignment", permission);
+        }
+
+        /// <summary>The role assignments of the site, the list or the list item that the construct names.</summary>
+        private static string AssignmentsPath(PermissionConstruct permission)
+        {
+            var path = "_api/web";
+            if (permission.AddTo != PermissionObject.Site)
+                path += "/lists/GetByTitle('" + Escape(permission.ListTitle) + "')";
+            if (permission.AddTo == PermissionObject.Item)
+                path += "/items(" + permission.ListItemId + ")";
+            return path + "/roleassignments/";
         }
     }
 }
