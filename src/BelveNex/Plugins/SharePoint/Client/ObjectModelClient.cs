@@ -69,6 +69,8 @@ namespace BelveNex.Plugins.SharePoint.Client
                     using (var stream = request.GetRequestStream())
                         stream.Write(data, 0, data.Length);
                 }
+                else if (method != "GET")
+                    request.ContentLength = 0;
                 using (var response = request.GetResponse())
                 using (var stream = response.GetResponseStream())
                 using (var buffer = new MemoryStream())
