@@ -1,8 +1,7 @@
-using System;
 using System.Collections.Generic;
-using BelveNex.Plugins.SharePoint.Actions;
+using System.IO;
+using System.Linq;
 using BelveNex.Plugins.SharePoint.Constructs;
-using BelveNex.Plugins.SharePoint.Datasets;
 using BelveNex.Plugins.Types;
 using BelveNex.Utilities.v10.Filter;
 
@@ -10,94 +9,122 @@ namespace BelveNex.Plugins.SharePoint.Client
 {
     public partial class ObjectModelClient
     {
+        private static string LibraryApi(string library)
+        {
+            return "_api/web/lists/GetByTitle('" + Escape(library) + "')";
+        }
+
+        private static string FileApi(string url)
+        {
+            return "_api/web/GetFileByServerRelativeUrl('" + Escape(url) + "')";
+        }
+
+        private static string FolderApi(string url)
+        {
+            return "_api/web/GetFolderByServerRelativeUrl('" + Escape(url) + "')";
+        }
+
+        /// <summary>A name in the folder at a URL, or the name alone (in the library's root) where the URL is blank.</summary>
+        private static string InFolder(string url, string name)
+        {
+            return string.IsNullOrEmpty(url) ? name : url.TrimEnd('/') + "/" + name;
+        }
+
         public string GetLibraryRelativeUrl(string library)
         {
-            throw new NotImplementedException();
+            return (string)Request("GET", LibraryApi(library) + "/RootFolder")["ServerRelativeUrl"];
         }
 
         public bool FolderExist(string folder)
         {
-            throw new NotImplementedException();
+            return (bool)Request("GET", FolderApi(folder) + "/Exists");
         }
 
         public void CreateNestedFolder(string library, string folder)
         {
-            throw new NotImplementedException();
+            CreateFolder(library, null, folder);
         }
 
         public bool FileExist(string url)
         {
-            throw new NotImplementedException();
+            return (bool)Request("GET", FileApi(url) + "/Exists");
         }
 
         public void UploadFile(string localFile, string url, bool overwrite)
         {
-            throw new NotImplementedException();
+            Send("PUT", FileApi(url) + "?overwrite=" + overwrite, File.ReadAllBytes(localFile));
         }
 
+        /// <summary>The files in the folder (and below it with SubFolder) whose name and time pass the filter, its mask in Source.</summary>
         public List<FileConstruct> GetRemoteFileList(string library, string folder, FilterConstruct filter)
         {
-            throw new NotImplementedException();
+            return Request("GET", FolderApi(folder) + "/Files?recursive=" + filter.SubFolder).ToObject<List<FileConstruct>>()
+                .Where(f => filter.Matches(Path.GetFileName(f.FullName), f.ModifiedDate, filter.Source)).ToList();
         }
 
         public void DownloadFile(string url, string localFile)
         {
-            throw new NotImplementedException();
+            File.WriteAllBytes(localFile, Send("GET", FileApi(url) + "/$value", null));
         }
 
         public DataSet GetFolders(string library)
         {
-            throw new NotImplementedException();
+            return ToDataSet(Request("GET", LibraryApi(library) + "/Folders"));
         }
 
+        /// <summary>Makes the folder, and any missing folder above it, under the folder at url or the library's root.</summary>
         public void CreateFolder(string library, string url, string folder)
         {
-            throw new NotImplementedException();
+            Request("POST", LibraryApi(library) + "/Folders", new { Url = InFolder(url, folder) });
         }
 
         public void DeleteFolder(string folderUrl)
         {
-            throw new NotImplementedException();
+            Request("DELETE", FolderApi(folderUrl));
         }
 
+        /// <summary>Renames the folder of that name under the folder at url or the library's root.</summary>
         public void RenameFolder(string library, string folder, string newName, string url)
         {
-            throw new NotImplementedException();
+            Request("POST", LibraryApi(library) + "/Folders/Rename", new { Url = InFolder(url, folder), NewName = newName });
         }
 
         public DataSet GetFiles(string library, string caml)
         {
-            throw new NotImplementedException();
+            return ToDataSet(Request("POST", LibraryApi(library) + "/GetFiles", new { Caml = caml }));
         }
 
         public void DeleteFile(string url)
         {
-            throw new NotImplementedException();
+            Request("DELETE", FileApi(url));
         }
 
         public void Copy(string url, string destination, bool overwrite)
         {
-            throw new NotImplementedException();
+            Request("POST", FileApi(url) + "/CopyTo", new { Destination = destination, Overwrite = overwrite });
         }
 
         public void Move(string url, string destination, string moveOperation)
         {
-            throw new NotImplementedException();
+            Request("POST", FileApi(url) + "/MoveTo", new { Destination = destination, Overwrite = moveOperation == "Overwrite" });
         }
 
         public void CheckOut(string url)
         {
-            throw new NotImplementedException();
+            Request("POST", FileApi(url) + "/CheckOut", new { });
         }
 
         public void UndoCheckOut(string url)
         {
-            throw new NotImplementedException();
+            Request("POST", FileApi(url) + "/UndoCheckOut", new { });
         }
 
+        /// <summary>Checks the file in; a local source file, where one is given, becomes its content first.</summary>
         public void CheckIn(string source, string url, string comment, string checkinType)
         {
-            throw new NotImplementedException();
+            if (!string.IsNullOrEmpty(source))
+                UploadFile(source, url, true);
+            Request("POST", FileApi(url) + "/CheckIn", new { Comment = comment, Type = checkinType });
         }
     }
 }
