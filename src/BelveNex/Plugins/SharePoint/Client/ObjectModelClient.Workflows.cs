@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BelveNex.Plugins.SharePoint.Actions;
-using BelveNex.Plugins.SharePoint.Constructs;
 using BelveNex.Plugins.SharePoint.Datasets;
-using BelveNex.Plugins.Types;
-using BelveNex.Utilities.v10.Filter;
 
 namespace BelveNex.Plugins.SharePoint.Client
 {
