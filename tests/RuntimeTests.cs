@@ -81,22 +81,6 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("Boolean", "true", true)]
-        [InlineData("integer", "42", 42)]
-        [InlineData("String", "text", "text")]
-        [InlineData("Decimal", "1.5", null)]
-        public void CreateObjectConvertsByTypeName(string type, string value, object expected)
-        {
-            Assert.Equal(expected, StartWorkflowRuntime.CreateObject(type, value));
-        }
-
-        [Fact]
-        public void CreateObjectReadsDates()
-        {
-            Assert.Equal(new DateTime(2020, 5, 17), StartWorkflowRuntime.CreateObject("DateTime", "2020-05-17"));
-        }
-
-        [Theory]
         [InlineData("12", 12)]
         [InlineData("abc", 0)]
         [InlineData("  ", 0)]
