@@ -84,9 +84,7 @@ namespace SharePointServer
             var old = FindWeb(path);
             if (old != null && !overwrite)
                 throw new SPException("The Web site address \"" + path + "\" is already in use.");
-            var parent = path.Length == 0 ? null : FindWeb(path.Substring(0, path.LastIndexOf('/')));
-            if (parent == null && old != Root)
-                throw new SPException("There is no Web named \"" + path.Substring(0, Math.Max(0, path.LastIndexOf('/'))) + "\".", 404);
+            var parent = old == Root ? null : ParentWeb(path);
             var from = new Regex("^(" + Regex.Escape(BaseUri.GetLeftPart(UriPartial.Authority)) + ")?" + Regex.Escape((string)backup["Path"]) + "(?=/)", RegexOptions.IgnoreCase);
             var web = Reroot(backup, s => from.Replace(s, "$1" + path)).ToObject<Web>(JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new Restorer() }));
             web.Path = path;

@@ -131,10 +131,8 @@ namespace SharePointServer
             var unique = item != null ? item.UniquePermissions : list == null || list.UniquePermissions;
             if (add && !unique && (bool)c.Body["BreakRoleInheritance"])
             {
-                var inherited = item != null && list.UniquePermissions ? list.Assignments : web.Assignments;
-                var copy = (bool)c.Body["CopyRoleAssignments"]
-                    ? inherited.Select(a => new Assignment { Principal = a.Principal, Roles = a.Roles.ToList() }).ToList()
-                    : new List<Assignment>();
+                var inherited = item != null && list.UniquePermissions ? list.Assignments : SiteAssignments(web);
+                var copy = (bool)c.Body["CopyRoleAssignments"] ? CopyOf(inherited) : new List<Assignment>();
                 if (item != null)
                 {
                     item.UniquePermissions = true;

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 
 namespace SharePointServer
 {
@@ -33,7 +32,7 @@ namespace SharePointServer
                 var web = NewWeb(path, (string)site["Title"], (string)site["Description"], (string)site["WebTemplate"], (string)site["Language"]);
                 // Permissions of its own start as a copy of the parent's effective ones.
                 web.UniquePermissions = !(bool)site["UseSamePermissionsAsParentSite"];
-                web.Assignments = JArray.FromObject(web.UniquePermissions ? SiteAssignments(parent) : new List<Assignment>()).ToObject<List<Assignment>>();
+                web.Assignments = web.UniquePermissions ? CopyOf(SiteAssignments(parent)) : new List<Assignment>();
                 parent.Webs.Add(web);
                 return SiteInfo(web);
             });
@@ -86,6 +85,11 @@ namespace SharePointServer
         private List<Assignment> SiteAssignments(Web web)
         {
             return web.UniquePermissions ? web.Assignments : SiteAssignments(ParentWeb(web.Path));
+        }
+
+        private static List<Assignment> CopyOf(IEnumerable<Assignment> assignments)
+        {
+            return assignments.Select(a => new Assignment { Principal = a.Principal, Roles = a.Roles.ToList() }).ToList();
         }
 
         /// <summary>The subsites, lists and items (documents too) of a site and its subsites.</summary>
