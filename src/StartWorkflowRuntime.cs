@@ -93,8 +93,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 GetException(ex, error);
             }
 
-            // If GetException returns instead of throwing, the variable receives the empty string
-            // set above.
             UpdateVariable(binder.RResultVariable, instanceID);
 
             Progress = 90;

@@ -80,8 +80,10 @@ namespace Tests
         {
             var url = path == "closed" ? "http://127.0.0.1:9/" : sp.Url + path;
             var step = sp.Step("GetLists", new { AuthType = authType, UserPassword = password, SiteUrl = url, Dataset = "l" });
-            var error = Record.Exception(() => sp.Run(step));
-            Assert.Equal(code, (error as ActivityException)?.Code as SharePointError?);
+            if (code == null)
+                sp.Run(step);
+            else
+                Assert.Equal(code, Assert.Throws<ActivityException>(() => sp.Run(step)).Code as SharePointError?);
         }
     }
 }

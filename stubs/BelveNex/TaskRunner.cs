@@ -19,7 +19,6 @@ namespace BelveNex.Plugins.Runtime
         public Dictionary<string, object> Variables { get; } = new Dictionary<string, object>();
         public Dictionary<string, DataSet> Datasets { get; } = new Dictionary<string, DataSet>();
         public List<ActivityException> Warnings { get; } = new List<ActivityException>();
-        public List<string> Lines { get; } = new List<string>();
         public bool IsAborting { get; private set; }
 
         /// <summary>Where each log line, warning, dataset and variable is printed; none when null.</summary>
@@ -37,11 +36,7 @@ namespace BelveNex.Plugins.Runtime
 
         internal void Write(string line)
         {
-            lock (Lines)
-            {
-                Lines.Add(line);
-                Out?.WriteLine(line);
-            }
+            Out?.WriteLine(line);
         }
 
         /// <summary>Runs the steps of a task file's JSON array in order.</summary>

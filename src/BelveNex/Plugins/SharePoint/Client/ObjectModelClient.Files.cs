@@ -9,11 +9,6 @@ namespace BelveNex.Plugins.SharePoint.Client
 {
     public partial class ObjectModelClient
     {
-        private static string LibraryApi(string library)
-        {
-            return "_api/web/lists/GetByTitle('" + Escape(library) + "')";
-        }
-
         private static string FileApi(string url)
         {
             return "_api/web/GetFileByServerRelativeUrl('" + Escape(url) + "')";
@@ -32,7 +27,7 @@ namespace BelveNex.Plugins.SharePoint.Client
 
         public string GetLibraryRelativeUrl(string library)
         {
-            return (string)Request("GET", LibraryApi(library) + "/RootFolder")["ServerRelativeUrl"];
+            return (string)Request("GET", ListPath(library) + "/RootFolder")["ServerRelativeUrl"];
         }
 
         public bool FolderExist(string folder)
@@ -69,13 +64,13 @@ namespace BelveNex.Plugins.SharePoint.Client
 
         public DataSet GetFolders(string library)
         {
-            return ToDataSet(Request("GET", LibraryApi(library) + "/Folders"));
+            return ToDataSet(Request("GET", ListPath(library) + "/Folders"));
         }
 
         /// <summary>Makes the folder, and any missing folder above it, under the folder at url or the library's root.</summary>
         public void CreateFolder(string library, string url, string folder)
         {
-            Request("POST", LibraryApi(library) + "/Folders", new { Url = InFolder(url, folder) });
+            Request("POST", ListPath(library) + "/Folders", new { Url = InFolder(url, folder) });
         }
 
         public void DeleteFolder(string folderUrl)
@@ -86,12 +81,12 @@ namespace BelveNex.Plugins.SharePoint.Client
         /// <summary>Renames the folder of that name under the folder at url or the library's root.</summary>
         public void RenameFolder(string library, string folder, string newName, string url)
         {
-            Request("POST", LibraryApi(library) + "/Folders/Rename", new { Url = InFolder(url, folder), NewName = newName });
+            Request("POST", ListPath(library) + "/Folders/Rename", new { Url = InFolder(url, folder), NewName = newName });
         }
 
         public DataSet GetFiles(string library, string caml)
         {
-            return ToDataSet(Request("POST", LibraryApi(library) + "/GetFiles", new { Caml = caml }));
+            return ToDataSet(Request("POST", ListPath(library) + "/GetFiles", new { Caml = caml }));
         }
 
         public void DeleteFile(string url)

@@ -47,7 +47,7 @@ namespace BelveNex.Plugins.SharePoint.Client
         {
             var path = "_api/web";
             if (permission.AddTo != PermissionObject.Site)
-                path += "/lists/GetByTitle('" + Escape(permission.ListTitle) + "')";
+                path = ListPath(permission.ListTitle);
             if (permission.AddTo == PermissionObject.Item)
                 path += "/items(" + permission.ListItemId + ")";
             return path + "/roleassignments/";

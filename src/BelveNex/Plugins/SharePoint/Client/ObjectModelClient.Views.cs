@@ -50,7 +50,7 @@ namespace BelveNex.Plugins.SharePoint.Client
 
         private static string ViewsPath(string list)
         {
-            return "_api/web/lists/GetByTitle('" + Escape(list) + "')/views";
+            return ListPath(list) + "/views";
         }
 
         private static string ViewPath(string list, string view)
@@ -60,7 +60,7 @@ namespace BelveNex.Plugins.SharePoint.Client
 
         private static string AttachmentsPath(string list, string itemId)
         {
-            return "_api/web/lists/GetByTitle('" + Escape(list) + "')/items(" + Escape(itemId) + ")/AttachmentFiles";
+            return ListPath(list) + "/items(" + Escape(itemId) + ")/AttachmentFiles";
         }
 
         private static string AttachmentPath(string name, string list, string itemId)

@@ -52,7 +52,7 @@ namespace BelveNex.Plugins.SharePoint.Client
         /// <summary>The path of the list, or of its item where an item ID is given.</summary>
         private static string WorkflowListPath(string listTitle, int? itemId = null)
         {
-            return "_api/web/lists/GetByTitle('" + Escape(listTitle) + "')" + (itemId == null ? "" : "/items(" + itemId + ")");
+            return ListPath(listTitle) + (itemId == null ? "" : "/items(" + itemId + ")");
         }
 
         /// <summary>Moves the instance on with Suspend, Resume, Terminate or Cancel.</summary>
