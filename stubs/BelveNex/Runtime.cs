@@ -41,7 +41,7 @@ namespace BelveNex.Plugins.Runtime
 
         public string GetString(string name)
         {
-            return step[name]?.ToString();
+            return step.GetValue(name, StringComparison.OrdinalIgnoreCase)?.ToString();
         }
 
         /// <summary>The step's child objects of type T, listed under the type's name.</summary>
