@@ -108,10 +108,10 @@ namespace SharePointServer
                 return null;
             });
             Map("POST", file + "/CheckOut", c => GetEntry(c.Web, FileUrl(c), false).CheckedOutBy = c.User);
-            Map("POST", file + "/UndoCheckOut", c => GetEntry(c.Web, FileUrl(c), false).CheckedOutBy = null);
+            Map("POST", file + "/UndoCheckOut", c => GetCheckedOut(c).CheckedOutBy = null);
             Map("POST", file + "/CheckIn", c =>
             {
-                var item = GetEntry(c.Web, FileUrl(c), false);
+                var item = GetCheckedOut(c);
                 var type = (string)c.Body["Type"];
                 if (type == "MajorCheckIn")
                 {
@@ -131,6 +131,15 @@ namespace SharePointServer
         private static string FileUrl(Call c)
         {
             return c["url"].Replace("''", "'").TrimEnd('/');
+        }
+
+        /// <summary>The file of the call, or SharePoint's text where it is not checked out.</summary>
+        private Item GetCheckedOut(Call c)
+        {
+            var item = GetEntry(c.Web, FileUrl(c), false);
+            if (item.CheckedOutBy == null)
+                throw new SPException("The file \"" + FileUrl(c).TrimStart('/') + "\" is not checked out. You must first check out this document before making changes.", 400);
+            return item;
         }
 
         private static SPException FileNotFound()

@@ -50,10 +50,10 @@ namespace SharePointServer
         partial void MapRoles()
         {
             Map("GET", @"web/roledefinitions", c => c.Web.Roles.OrderBy(r => r.Order).Select(r => new { r.Name, r.Description, r.RoleType, r.Order }));
-            Map("POST", @"web/roledefinitions(/getbyname\('(?<role>[^']*)'\))?", SetRole);
-            Map("DELETE", @"web/roledefinitions/getbyname\('(?<role>[^']*)'\)", c =>
+            Map("POST", @"web/roledefinitions(/getbyname\('(?<role>(''|[^'])*)'\))?", SetRole);
+            Map("DELETE", @"web/roledefinitions/getbyname\('(?<role>(''|[^'])*)'\)", c =>
             {
-                var role = GetRoleDefinition(c.Web, c["role"]);
+                var role = GetRoleDefinition(c.Web, c["role"].Replace("''", "'"));
                 c.Web.Roles.Remove(role);
                 RenameRole(c.Web, role.Name, null);
                 return null;
@@ -167,7 +167,7 @@ namespace SharePointServer
         /// <summary>Creates a role from the body, or gives the role named in the path the body's values.</summary>
         private object SetRole(Call c)
         {
-            var role = c["role"] == "" ? new RoleDefinition() : GetRoleDefinition(c.Web, c["role"]);
+            var role = c["role"] == "" ? new RoleDefinition() : GetRoleDefinition(c.Web, c["role"].Replace("''", "'"));
             var name = (string)c.Body["Name"];
             CheckNameFree(c.Web.Roles.Where(r => r != role && Alike(r.Name, name)));
             if (role.Name == null)

@@ -77,7 +77,10 @@ namespace SharePointServer
                 var instance = c.Web.WorkflowInstances.FirstOrDefault(i => string.Equals(i.ID, c["id"], StringComparison.OrdinalIgnoreCase));
                 if (instance == null)
                     throw new SPException("Workflow instance not found. Parameter name: instanceId", 404);
-                instance.Status = workflowStatuses[c["op"]];
+                var status = workflowStatuses[c["op"]];
+                if (status == "Started" ? instance.Status != "Suspended" : status == "Suspended" && (instance.Status == "Terminated" || instance.Status == "Canceled"))
+                    throw new SPException("The operation '" + c["op"] + "' is not valid for a workflow instance in state '" + instance.Status + "'.", 400);
+                instance.Status = status;
                 instance.LastUpdated = DateTime.Now;
                 return null;
             });

@@ -125,6 +125,8 @@ namespace SharePointServer
             list.RootFolder = web.Path + (baseType == 1 ? "/" : "/Lists/") + Regex.Replace(title, "[^A-Za-z0-9]", "");
             foreach (var name in new[] { "ID", "Title", "Created", "Modified", "Author", "Editor" })
                 list.Fields.Add(new Field { InternalName = name, Title = name, Type = name == "ID" ? "Counter" : name == "Title" ? "Text" : name.StartsWith("C") || name.StartsWith("M") ? "DateTime" : "User" });
+            if (baseType == 1)
+                list.Fields.AddRange(new[] { new Field { InternalName = "FileLeafRef", Title = "Name", Type = "File" }, new Field { InternalName = "FileRef", Title = "URL Path", Type = "Lookup" } });
             return list;
         }
 
@@ -181,7 +183,7 @@ namespace SharePointServer
             var response = context.Response;
             try
             {
-                var path = Uri.UnescapeDataString(context.Request.Url.AbsolutePath);
+                var path = Uri.UnescapeDataString(context.Request.RawUrl.Split('?')[0]);
                 var at = path.IndexOf("/_", StringComparison.Ordinal);
                 var rest = at < 0 ? "" : path.Substring(at + 2);
                 byte[] data;
