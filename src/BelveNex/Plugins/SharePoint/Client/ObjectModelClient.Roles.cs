@@ -45,9 +45,7 @@ namespace BelveNex.Plugins.SharePoint.Client
         /// <summary>The role assignments of the site, the list or the list item that the construct names.</summary>
         private static string AssignmentsPath(PermissionConstruct permission)
         {
-            var path = "_api/web";
-            if (permission.AddTo != PermissionObject.Site)
-                path = ListPath(permission.ListTitle);
+            var path = permission.AddTo == PermissionObject.Site ? "_api/web" : ListPath(permission.ListTitle);
             if (permission.AddTo == PermissionObject.Item)
                 path += "/items(" + permission.ListItemId + ")";
             return path + "/roleassignments/";
