@@ -130,7 +130,7 @@ namespace SharePointServer
 
         private static string FileUrl(Call c)
         {
-            return c["url"].Replace("''", "'").TrimEnd('/');
+            return c["url"].TrimEnd('/');
         }
 
         /// <summary>The file of the call, or SharePoint's text where it is not checked out.</summary>

@@ -53,7 +53,7 @@ namespace SharePointServer
             Map("POST", @"web/roledefinitions(/getbyname\('(?<role>(''|[^'])*)'\))?", SetRole);
             Map("DELETE", @"web/roledefinitions/getbyname\('(?<role>(''|[^'])*)'\)", c =>
             {
-                var role = GetRoleDefinition(c.Web, c["role"].Replace("''", "'"));
+                var role = GetRoleDefinition(c.Web, c["role"]);
                 c.Web.Roles.Remove(role);
                 RenameRole(c.Web, role.Name, null);
                 return null;
@@ -167,7 +167,7 @@ namespace SharePointServer
         /// <summary>Creates a role from the body, or gives the role named in the path the body's values.</summary>
         private object SetRole(Call c)
         {
-            var role = c["role"] == "" ? new RoleDefinition() : GetRoleDefinition(c.Web, c["role"].Replace("''", "'"));
+            var role = c["role"] == "" ? new RoleDefinition() : GetRoleDefinition(c.Web, c["role"]);
             var name = (string)c.Body["Name"];
             CheckNameFree(c.Web.Roles.Where(r => r != role && Alike(r.Name, name)));
             if (role.Name == null)

@@ -25,7 +25,7 @@ namespace SharePointServer
         }
     }
 
-    /// <summary>One call: the site it is made on, the route's groups, its body and its user.</summary>
+    /// <summary>One call: the site it is made on, the route's groups (a quoted name with its doubled quotes undone), its body and its user.</summary>
     public class Call
     {
         public Web Web;
@@ -37,7 +37,7 @@ namespace SharePointServer
 
         public string this[string group]
         {
-            get { return Uri.UnescapeDataString(Match.Groups[group].Value); }
+            get { return Uri.UnescapeDataString(Match.Groups[group].Value).Replace("''", "'"); }
         }
 
         public string Query(string name)
