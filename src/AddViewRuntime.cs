@@ -24,9 +24,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 
             ViewConstruct viewConstruct = new ViewConstruct();
             viewConstruct.IsDefaultView = binder.IsDefault;
-            // The title and list name are taken from the unresolved binder fields, while the log
-            // line uses RView and RList.
-            viewConstruct.Title = binder.View;
+            viewConstruct.Title = binder.RView;
             viewConstruct.ViewFields = binder.RColumns;
             viewConstruct.Query = binder.Query;
             viewConstruct.RowLimit = binder.RRowLimit;
@@ -38,7 +36,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             try
             {
                 ISharePoint sharePoint = GetISharePoint(server);
-                ThreadExecution.Execute(() => sharePoint.AddView(binder.List, viewConstruct), this);
+                ThreadExecution.Execute(() => sharePoint.AddView(binder.RList, viewConstruct), this);
             }
             catch (AmAbortException)
             {
@@ -50,7 +48,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 args.Activity = Resources.Plugins.SharePoint.R.ActivityLabelSharePointAddView;
                 // The list name goes into Title so that wrong-list and name-in-use messages name
                 // the list.
-                args.Title = binder.List;
+                args.Title = binder.RList;
                 args.Url = server.SiteURL;
                 GetException(ex, args);
             }

@@ -31,10 +31,10 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 
             // Unless overwriting is allowed, an existing backup file stops the step before the
             // server is contacted.
-            if (!binder.Overwrite && File.Exists(binder.BackupFile))
+            if (!binder.Overwrite && File.Exists(backupFile))
             {
                 throw new ActivityException(SharePointError.ErrorFileAlreadyExist,
-                    Resources.Plugins.SharePoint.R.ErrorFileAlreadyExist_f, binder.BackupFile);
+                    Resources.Plugins.SharePoint.R.ErrorFileAlreadyExist_f, backupFile);
             }
 
             List<AuditConstruct> audits = new List<AuditConstruct>();
@@ -42,7 +42,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             try
             {
                 ISharePointServer sharePoint = new SharePointServer2013();
-                ThreadExecution.Execute(() => sharePoint.BackupSite(binder.SiteURL, binder.BackupFile), this);
+                ThreadExecution.Execute(() => sharePoint.BackupSite(siteURL, backupFile), this);
             }
             catch (AmAbortException)
             {
@@ -53,7 +53,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 ErrorArgs args = new ErrorArgs();
                 args.Activity = Resources.Plugins.SharePoint.R.ActivityLabelSharePointBackupSite;
                 // Server errors are reported against the site URL being backed up.
-                args.Url = binder.SiteURL;
+                args.Url = siteURL;
                 GetException(ex, args);
             }
 

@@ -37,8 +37,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             {
                 ErrorArgs args = new ErrorArgs();
                 args.Activity = Resources.Plugins.SharePoint.R.ActivityLabelSharePointCancelWorkflow;
-                // The error uses the unresolved InstanceID, while the call above uses RInstanceID.
-                args.ID = binder.InstanceID;
+                args.ID = binder.RInstanceID;
                 args.Url = server.SiteURL;
                 // GetException always throws, so the progress update below runs only after the
                 // cancel succeeds.

@@ -32,7 +32,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 				
 				UserAlertConstruct userAlert =
 					new UserAlertConstruct();
-				userAlert.Title = binder.Title;
+				userAlert.Title = binder.RTitle;
 				userAlert.List = binder.RList;
 				userAlert.ItemID = binder.ItemID;
 				userAlert.DeliveryChannel =
@@ -44,9 +44,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 				// Only one of login or email is set, so the server call can tell which identifier
 				// to match on.
 				if (binder.UserFilter == UserAlertFilter.Login)
-					userAlert.UserLogin = binder.User;
+					userAlert.UserLogin = binder.RUser;
 				else
-					userAlert.UserEmail = binder.User;
+					userAlert.UserEmail = binder.RUser;
 				
 				ThreadExecution.Execute(
 					() => sharePoint.CreateUserAlert(
@@ -62,9 +62,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 			{
 				ErrorArgs error = new ErrorArgs();
 				error.Activity = R.ActivityLabelSharePointCreateUserAlert;
-				// The error title is the raw list value, while the alert itself used the resolved
-				// list.
-				error.Title = binder.List;
+				error.Title = binder.RList;
 				error.Url = binder.SiteURL;
 				GetException(ex, error);
 			}

@@ -30,13 +30,13 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 				// Only one identifier is filled; the other stays empty rather than null when
 				// passed to the server.
 				if (binder.UserFilter == UserAlertFilter.Login)
-					userLogin = binder.User;
+					userLogin = binder.RUser;
 				else
-					userEmail = binder.User;
+					userEmail = binder.RUser;
 
 				ThreadExecution.Execute(
 					() => sharePoint.DeleteUserAlert(
-						binder.SiteURL, binder.ID,
+						binder.SiteURL, binder.RID,
 						userLogin, userEmail), this);
 			}
 			catch (AmAbortException)

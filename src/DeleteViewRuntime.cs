@@ -28,13 +28,13 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 var sharePoint = GetISharePoint(server);
                 ThreadExecution.Execute(() =>
                     {
-                        sharePoint.DeleteView(binder.List, binder.View);
+                        sharePoint.DeleteView(binder.RList, binder.RView);
                     }, this);
             }
             catch (AmAbortException) { throw; }
             catch (Exception ex)
             {
-                var details = new ErrorArgs() { Activity = r.ActivityLabelSharePointDeleteView, Title = binder.List, View = binder.View, Url = server.SiteURL };
+                var details = new ErrorArgs() { Activity = r.ActivityLabelSharePointDeleteView, Title = binder.RList, View = binder.RView, Url = server.SiteURL };
                 GetException(ex, details);
             }
 

@@ -36,13 +36,13 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 var sharePoint = GetISharePoint(server);
                 ThreadExecution.Execute(() =>
                     {
-                        viewResults = sharePoint.GetViews(binder.List);
+                        viewResults = sharePoint.GetViews(binder.RList);
                     }, this);
             }
             catch (AmAbortException) { throw; }
             catch (Exception ex)
             {
-                var details = new ErrorArgs() { Activity = r.ActivityLabelSharePointGetViews, Title = binder.List, Url = server.SiteURL };
+                var details = new ErrorArgs() { Activity = r.ActivityLabelSharePointGetViews, Title = binder.RList, Url = server.SiteURL };
                 GetException(ex, details);
             }
 

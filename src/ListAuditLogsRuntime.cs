@@ -35,7 +35,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 				ThreadExecution.Execute(
 					() => auditResults =
 						sharePoint.ListSiteAuditLogs(
-						binder.SiteURL), this);
+						binder.RSiteURL), this);
 			}
 			catch (AmAbortException)
 			{
@@ -46,7 +46,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 				ErrorArgs error = new ErrorArgs();
 				error.Activity =
 					R.ActivityLabelSharePointListAuditLogs;
-				error.Url = binder.SiteURL;
+				error.Url = binder.RSiteURL;
 				GetException(ex, error);
 			}
 

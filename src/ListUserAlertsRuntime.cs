@@ -34,9 +34,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 				string userEmail = string.Empty;
 				string userLogin = string.Empty;
 				if (binder.UserFilter == UserAlertFilter.Login)
-					userLogin = binder.User;
+					userLogin = binder.RUser;
 				else
-					userEmail = binder.User;
+					userEmail = binder.RUser;
 
 				// The lambda replaces auditResults, so the result is read only after Execute
 				// returns.

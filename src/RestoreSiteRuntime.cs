@@ -23,10 +23,10 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 			
 			// Checked before connecting, so a missing backup file fails fast without a server
 			// round trip.
-			if (!File.Exists(binder.BackupFile))
+			if (!File.Exists(binder.RBackupFile))
 				throw new ActivityException(
 					SharePointError.FileNotExist,
-					R.ErrorFileNotExist_f, binder.BackupFile);
+					R.ErrorFileNotExist_f, binder.RBackupFile);
 
 			try
 			{
@@ -37,8 +37,8 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 				// Overwrite decides whether an existing site at RestoreURL is replaced.
 				ThreadExecution.Execute(
 					() => sharePoint.RestoreSite(
-						binder.SiteURL, binder.RestoreURL,
-						binder.BackupFile, binder.ContentDatabase,
+						binder.SiteURL, binder.RRestoreURL,
+						binder.RBackupFile, binder.ContentDatabase,
 						binder.Overwrite), this);
 			}
 			catch (AmAbortException)

@@ -33,7 +33,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             catch (AmAbortException) { throw; }
             catch (Exception ex)
             {
-                var details = new ErrorArgs() { Activity = r.ActivityLabelSharePointResumeWorkflow, ID = binder.InstanceID, Url = server.SiteURL };
+                var details = new ErrorArgs() { Activity = r.ActivityLabelSharePointResumeWorkflow, ID = binder.RInstanceID, Url = server.SiteURL };
                 GetException(ex, details);
             }
 

@@ -87,7 +87,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 ErrorArgs error = new ErrorArgs();
                 error.Activity = R.ActivityLabelSharePointStartWorkflow;
                 error.Title = listTitle;
-                error.Workflow = binder.WorkflowName;
+                error.Workflow = binder.RWorkflowName;
                 error.Url = construct.SiteURL;
 
                 GetException(ex, error);

@@ -34,7 +34,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             catch (AmAbortException) { throw; }
             catch (Exception ex)
             {
-                var details = new ErrorArgs() { Activity = r.ActivityLabelSharePointTerminateWorkflow, ID = binder.InstanceID, Url = server.SiteURL };
+                var details = new ErrorArgs() { Activity = r.ActivityLabelSharePointTerminateWorkflow, ID = binder.RInstanceID, Url = server.SiteURL };
                 GetException(ex, details);
             }
 

@@ -48,11 +48,11 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 // The user text goes to UserLogin for the Login filter; any other filter puts it
                 // in UserEmail.
                 if (binder.UserFilter == UserAlertFilter.Login)
-                    userAlert.UserLogin = binder.User;
+                    userAlert.UserLogin = binder.RUser;
                 else
-                    userAlert.UserEmail = binder.User;
+                    userAlert.UserEmail = binder.RUser;
 
-                ThreadExecution.Execute(() => sharePoint.UpdateUserAlert(binder.SiteURL, binder.ID, userAlert), this);
+                ThreadExecution.Execute(() => sharePoint.UpdateUserAlert(binder.SiteURL, binder.RID, userAlert), this);
 
             }
             catch (AmAbortException)

@@ -38,13 +38,13 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 // same pattern the other steps use.
                 ThreadExecution.Execute(() =>
                     {
-                        sharePoint.UpdateView(binder.List, binder.View, viewConstruct);
+                        sharePoint.UpdateView(binder.RList, binder.RView, viewConstruct);
                     }, this);
             }
             catch (AmAbortException) { throw; }
             catch (Exception ex)
             {
-                var details = new ErrorArgs() { Activity = r.ActivityLabelSharePointUpdateView, Title = binder.List, View = binder.View, Url = server.SiteURL };
+                var details = new ErrorArgs() { Activity = r.ActivityLabelSharePointUpdateView, Title = binder.RList, View = binder.RView, Url = server.SiteURL };
                 GetException(ex, details);
             }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -41,7 +42,15 @@ namespace Tests
         /// <summary>Runs the steps through the task runner, as the example does.</summary>
         public TaskRunner Run(params JObject[] steps)
         {
+            return Run(new Dictionary<string, object>(), steps);
+        }
+
+        /// <summary>Runs the steps with the task's variables set first, as an earlier step would set them.</summary>
+        public TaskRunner Run(Dictionary<string, object> variables, params JObject[] steps)
+        {
             var runner = new TaskRunner(typeof(SharePointPluginRuntime).Assembly);
+            foreach (var variable in variables)
+                runner.Variables[variable.Key] = variable.Value;
             foreach (var step in steps)
                 runner.RunStep(step);
             return runner;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BelveNex.Plugins.Runtime;
@@ -100,6 +101,30 @@ namespace Tests
             Assert.Equal(overwrite ? "/srvfrom" + overwrite : "old", sp.Server.Root.Webs.Single(w => w.Path == target).Title);
             if (!overwrite)
                 Assert.Equal("SharePoint error: The Web site address \"" + target + "\" is already in use.", run.Message);
+        }
+
+        [Fact]
+        public void ServerStepsTakeTheirFilesUsersAndIdsFromVariables()
+        {
+            var web = Site("/srvvariables");
+            var file = NewFile();
+            var variables = new Dictionary<string, object>
+            {
+                ["site"] = sp.Url + "srvvariables", ["file"] = file, ["copy"] = sp.Url + "srvvarcopy", ["user"] = "ann@example.com", ["id"] = AlertId(1), ["title"] = "mine"
+            };
+            var runner = sp.Run(variables, Step("BackupSite", "%site%", new { BackupFile = "%file%" }),
+                Step("RestoreSite", "/srvvariables", new { BackupFile = "%file%", RestoreURL = "%copy%" }),
+                Step("CreateUserAlert", "/srvvariables", new { User = "%user%", UserFilter = "Email", List = "Tasks", Title = "%title%" }),
+                Step("UpdateUserAlert", "/srvvariables", new { User = "%user%", UserFilter = "Email", ID = "%id%", AlertFrequency = "Weekly" }),
+                Step("ListUserAlerts", "/srvvariables", new { User = "%user%", UserFilter = "Email", ResultDataset = "alerts" }),
+                Step("ListAuditLogs", "%site%", new { ResultDataset = "audit" }),
+                Step("DeleteUserAlert", "/srvvariables", new { User = "%user%", UserFilter = "Email", ID = "%id%" }));
+            Assert.NotNull(sp.Server.FindWeb("/srvvarcopy"));
+            var alerts = runner.Datasets["alerts"];
+            var alert = alerts.Rows.Single();
+            Assert.Equal(new object[] { "mine", "Weekly", "ann@example.com" }, new[] { alerts.Get(alert, "Title"), alerts.Get(alert, "AlertFrequency"), alerts.Get(alert, "User") });
+            Assert.NotEmpty(runner.Datasets["audit"].Rows);
+            Assert.Empty(web.Alerts);
         }
 
         [Fact]

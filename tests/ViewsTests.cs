@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BelveNex.Plugins.Runtime;
@@ -80,6 +81,22 @@ namespace Tests
             var list = NewList("ViewsDelete");
             list.Views.Add(new View { Title = "Old" });
             sp.Run(Step("DeleteView", new { List = "ViewsDelete", View = "Old" }));
+            Assert.Equal("All Items", list.Views.Single().Title);
+        }
+
+        [Fact]
+        public void ViewStepsTakeTheirListAndViewFromVariables()
+        {
+            var list = NewList("ViewsVariables");
+            var variables = new Dictionary<string, object> { ["list"] = "ViewsVariables", ["view"] = "Mine" };
+            var views = sp.Run(variables, Step("AddView", new { List = "%list%", View = "%view%", Columns = "Title", RowLimit = "5" }),
+                Step("GetViews", new { List = "%list%", ResultDataset = "views" }),
+                Step("UpdateView", new { List = "%list%", View = "%view%", NewView = "Ours", RowLimit = "6" })).Datasets["views"];
+            Assert.Equal(new[] { "All Items", "Mine" }, views.Rows.Select(r => views.Get(r, "Title")));
+            Assert.Equal("Ours", list.Views[1].Title);
+            var e = Assert.Throws<ActivityException>(() => sp.Run(variables, Step("DeleteView", new { List = "%list%", View = "%view%" })));
+            Assert.Equal("The view 'Mine' does not exist in list 'ViewsVariables'.", e.Message);
+            sp.Run(variables, Step("DeleteView", new { List = "%list%", View = "Ours" }));
             Assert.Equal("All Items", list.Views.Single().Title);
         }
 

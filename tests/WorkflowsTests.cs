@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using BelveNex.Plugins.Runtime;
 using BelveNex.Plugins.SharePoint.Actions;
@@ -125,12 +126,16 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("StartWorkflow", "{WorkflowType: 'Site', WorkflowName: 'No Such Flow', WorkflowParameters: []}", SharePointError.ErrorWorkflowNotExist, "No Such Flow")]
-        [InlineData("SuspendWorkflow", "{InstanceID: 'no-such-instance'}", SharePointError.ErrorInvalidWorkflowInstanceID, "no-such-instance")]
-        [InlineData("GetWorkflowInstances", "{Scope: 'Specific', WorkflowID: 'no-such-flow', ResultDataset: 'x'}", SharePointError.ErrorInvalidWorkflowID, "no-such-flow")]
+        [InlineData("StartWorkflow", "{WorkflowType: 'Site', WorkflowName: '%unknown%', WorkflowParameters: []}", SharePointError.ErrorWorkflowNotExist, "No Such Flow")]
+        [InlineData("SuspendWorkflow", "{InstanceID: '%unknown%'}", SharePointError.ErrorInvalidWorkflowInstanceID, "no-such-instance")]
+        [InlineData("ResumeWorkflow", "{InstanceID: '%unknown%'}", SharePointError.ErrorInvalidWorkflowInstanceID, "no-such-instance")]
+        [InlineData("TerminateWorkflow", "{InstanceID: '%unknown%'}", SharePointError.ErrorInvalidWorkflowInstanceID, "no-such-instance")]
+        [InlineData("CancelWorkflow", "{InstanceID: '%unknown%'}", SharePointError.ErrorInvalidWorkflowInstanceID, "no-such-instance")]
+        [InlineData("GetWorkflowInstances", "{Scope: 'Specific', WorkflowID: '%unknown%', ResultDataset: 'x'}", SharePointError.ErrorInvalidWorkflowID, "no-such-flow")]
         public void ErrorsNameWhatIsUnknown(string activity, string settings, SharePointError code, string name)
         {
-            var e = Assert.Throws<ActivityException>(() => sp.Run(sp.Step(activity, JObject.Parse(settings))));
+            var variables = new Dictionary<string, object> { ["unknown"] = name };
+            var e = Assert.Throws<ActivityException>(() => sp.Run(variables, sp.Step(activity, JObject.Parse(settings))));
             Assert.Equal(code, e.Code);
             Assert.Contains("'" + name + "'", e.Message);
         }
