@@ -23,11 +23,10 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             String listIds = binder.Id;
             String query = binder.Query;
 
-            // With no query, the 25-row default view is used, the same default as
-            // GetListItemsRuntime.
+            // With no query, a view with no row limit is used, so that every id can be found.
             if (String.IsNullOrEmpty(query))
             {
-                query = "<View><RowLimit>25</RowLimit></View>";
+                query = "<View></View>";
             }
 
             Log(R.ActivityRunningSharePointRemoveListItem, listTitle);

@@ -140,6 +140,17 @@ namespace Tests
         }
 
         [Fact]
+        public void RemoveListItemWithoutAQueryFindsIdsPastTheFirstRows()
+        {
+            var list = Seed("RemoveMany");
+            while (list.NextId <= 30)
+                list.Items.Add(new Item { Id = list.NextId++ });
+            sp.Run(sp.Step("RemoveListItem", new { List = "RemoveMany", Id = "2,28" }));
+            Assert.Equal(28, list.Items.Count);
+            Assert.DoesNotContain(list.Items, i => i.Id == 2 || i.Id == 28);
+        }
+
+        [Fact]
         public void ErrorsCarrySharePointsCases()
         {
             Seed("Taken");
