@@ -99,21 +99,21 @@ namespace Tests
         [InlineData("ResolveFileName", "new_report", "new_*", "report")]
         [InlineData("ResolveFileName", "report_old", "*_old", "report")]
         [InlineData("ResolveFileName", "ayc.txt", "a?c", "xyz.txt")]
+        [InlineData("ResolveFileName", "reportab_x", "report*_x", "ab")]
         public void PathRules(string method, string expected, string path, string other)
         {
             var args = other == null ? new object[] { path } : new object[] { path, other };
             Assert.Equal(expected, typeof(Utilities).GetMethod(method, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, args));
         }
 
-        // A download's local folder starts with the UNC rule's doubled separator, '/' under Mono.
         [Theory]
         [InlineData(true, true, "*.txt", "R/sub/a.txt")]
         [InlineData(true, false, "*.*", "R/a.txt")]
         [InlineData(true, false, "new_*.txt", "R/new_a.txt")]
         [InlineData(true, false, "fixed.bin", "R/fixed.bin")]
-        [InlineData(false, true, "*.txt", "/L/out/sub/a.txt")]
-        [InlineData(false, false, "?x.txt", "/L/out/ax.txt")]
-        [InlineData(false, false, "*", "/L/out/a.txt")]
+        [InlineData(false, true, "*.txt", "L/out/sub/a.txt")]
+        [InlineData(false, false, "?x.txt", "L/out/ax.txt")]
+        [InlineData(false, false, "*", "L/out/a.txt")]
         public void OutputFileNames(bool upload, bool preserve, string pattern, string expected)
         {
             expected = expected.Replace("R/", "/Documents/" + remote + "/").Replace("L/", local + "/");

@@ -175,10 +175,11 @@ namespace BelveNex.Plugins.SharePoint.Runtime
                 }
 
                 directory = directory.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                // Collapses doubled separators, then restores a leading pair so a UNC-style start
-                // keeps both backslashes.
+                // Collapses doubled separators, then restores the leading pair of a UNC output path
+                // so that it keeps both backslashes.
+                bool isUnc = outputPath.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar).StartsWith(Path.DirectorySeparatorChar.ToString() + Path.DirectorySeparatorChar.ToString());
                 directory = directory.Replace(Path.DirectorySeparatorChar.ToString() + Path.DirectorySeparatorChar.ToString(), Path.DirectorySeparatorChar.ToString());
-                if (directory.StartsWith(Path.DirectorySeparatorChar.ToString()))
+                if (isUnc)
                     directory = (Path.DirectorySeparatorChar.ToString() + directory);
 
                 if (!directory.EndsWith(Path.DirectorySeparatorChar.ToString()))
@@ -263,6 +264,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime
                         else
                         {
                             sb.Append(fileName);
+                            insertIndex = insertIndex + fileName.Length;
                             belongToName = false;
                         }
                     }
