@@ -6,6 +6,7 @@ using BelveNex.Plugins.SharePoint.Binders.SharePoint;
 using BelveNex.Plugins.SharePoint.Constructs;
 using BelveNex.Plugins.SharePoint.Core;
 using BelveNex.Plugins.SharePoint.Client;
+using Newtonsoft.Json;
 
 namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 {
@@ -273,11 +274,13 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         }
 
         /// <summary>
-        /// Decrypts the passwords in place on the passed construct, so a session construct reused
-        /// through GetSharePointServer has its stored values changed by this call.
+        /// Decrypts the passwords on a copy of the passed construct, so a session construct reused
+        /// through GetSharePointServer keeps its stored values for the next call.
         /// </summary>
         protected ISharePoint GetISharePoint(ServerConstruct server)
         {
+            server = JsonConvert.DeserializeObject<ServerConstruct>(JsonConvert.SerializeObject(server));
+
             //decrypt the password
             if (server.Proxy.Type == ProxyType.Custom)
             {
