@@ -28,7 +28,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             var cellData = new List<CellDataConstruct>();
 
             //Evaluate Strings
-            foreach (var item in (binder).DataList)
+            foreach (var item in binder.DataList)
             {
                 // Both the column name and the value may hold expressions, so both are evaluated
                 // before the call.

@@ -16,14 +16,14 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             AmlParam param = arg.Parameters;
 
-            CheckInBinder _binder = ((RuntimeEventArgs)arg).Binder as CheckInBinder;
+            CheckInBinder _binder = arg.Binder as CheckInBinder;
 
             var source = _binder.Source;
             var fileUrl = _binder.RURL;
             var comment = _binder.Comment;
             var checkinType = _binder.CheckinType.ToString();
 
-            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointCheckIn1, new object[] { fileUrl });
+            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointCheckIn1, fileUrl);
             var sharePointServer = base.GetSharePointServer(_binder);
             Progress = 30;
 

@@ -16,11 +16,11 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             AmlParam param = arg.Parameters;
 
-            CheckOutBinder _binder = ((RuntimeEventArgs)arg).Binder as CheckOutBinder;
+            CheckOutBinder _binder = arg.Binder as CheckOutBinder;
 
             var fileUrl = _binder.RURL;
 
-            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointCheckOut, new object[] { fileUrl });
+            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointCheckOut, fileUrl);
             var sharePointServer = base.GetSharePointServer(_binder);
 
             Progress = 30;

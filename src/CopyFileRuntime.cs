@@ -23,9 +23,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 		{
             #region Initialization
 
-            AmlParam p = (arg as RuntimeEventArgs).Parameters;
+            AmlParam p = arg.Parameters;
 
-            CopyFileBinder b = (arg as RuntimeEventArgs).Binder as CopyFileBinder;
+            CopyFileBinder b = arg.Binder as CopyFileBinder;
 
             string fileUrl = b.RURL;
 

@@ -23,9 +23,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            AmlParam p = (arg as RuntimeEventArgs).Parameters;
+            AmlParam p = arg.Parameters;
 
-            CreateFolderBinder b = (arg as RuntimeEventArgs).Binder as CreateFolderBinder;
+            CreateFolderBinder b = arg.Binder as CreateFolderBinder;
 
             string libTitle = b.RLibrary;
             string folder = b.RFolder;

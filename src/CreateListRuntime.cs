@@ -25,9 +25,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            AmlParam p = (arg as RuntimeEventArgs).Parameters;
+            AmlParam p = arg.Parameters;
 
-            CreateListBinder b = (arg as RuntimeEventArgs).Binder as CreateListBinder;
+            CreateListBinder b = arg.Binder as CreateListBinder;
 
             string listTitle = b.RList;
             // The template and launch option are sent as enum names in text.

@@ -16,7 +16,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             AmlParam param = arg.Parameters;
 
-            BelveNex.Plugins.SharePoint.Binders.SharePoint.CreateSessionBinder _binder = ((RuntimeEventArgs)arg).Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.CreateSessionBinder;
+            BelveNex.Plugins.SharePoint.Binders.SharePoint.CreateSessionBinder _binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.CreateSessionBinder;
 
             String _siteUrl = _binder.RSiteUrl;
             String _sessionName = _binder.SessionName;
@@ -79,7 +79,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 if (!string.IsNullOrWhiteSpace(_binder.ProxyPort))
                     proxy.Port = Convert.ToInt32(_binder.ProxyPort);
                 else
-                    proxy.Port = Convert.ToInt32("808");
+                    proxy.Port = 808;
 
                 // Proxy credentials are kept only when both user and password are given.
                 if (!string.IsNullOrWhiteSpace(_binder.ProxyUser) && !string.IsNullOrWhiteSpace(_binder.ProxyPassword))
@@ -90,7 +90,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             }
             Progress = 30;
 
-            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointCreateSession, new object[] { _sessionName, _siteUrl });
+            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointCreateSession, _sessionName, _siteUrl);
             
             Progress = 90;
 

@@ -21,8 +21,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 			CreateUserAlertBinder binder =
 				arg.Binder as CreateUserAlertBinder;
 			
-			Log(R.ActivityRunningSharePointCreateUserAlert,
-			    new object[] { binder.RUser, binder.RTitle });
+			Log(R.ActivityRunningSharePointCreateUserAlert, binder.RUser, binder.RTitle);
 			Progress = 30;
 			
 			try

@@ -15,10 +15,10 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             AmlParam param = arg.Parameters;
 
-            var _binder = ((RuntimeEventArgs)arg).Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.DeleteFileBinder; 
+            var _binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.DeleteFileBinder; 
             var fileUrl = _binder.RURL;
 
-            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointDeleteFile, new object[] { fileUrl });
+            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointDeleteFile, fileUrl);
             var sharePointServer = base.GetSharePointServer(_binder);
             base.Progress = 30;
 

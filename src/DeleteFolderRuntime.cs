@@ -23,9 +23,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            AmlParam p = (arg as RuntimeEventArgs).Parameters;
+            AmlParam p = arg.Parameters;
 
-            DeleteFolderBinder b = (arg as RuntimeEventArgs).Binder as DeleteFolderBinder;
+            DeleteFolderBinder b = arg.Binder as DeleteFolderBinder;
 
             string folder = b.RFolder;
 

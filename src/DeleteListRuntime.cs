@@ -23,9 +23,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initalization
 
-            AmlParam p = (arg as RuntimeEventArgs).Parameters;
+            AmlParam p = arg.Parameters;
 
-            DeleteListBinder b = (arg as RuntimeEventArgs).Binder as DeleteListBinder;
+            DeleteListBinder b = arg.Binder as DeleteListBinder;
 
             string listTitle = b.RList;
 

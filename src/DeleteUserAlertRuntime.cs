@@ -16,8 +16,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 			DeleteUserAlertBinder binder =
 				arg.Binder as DeleteUserAlertBinder;
 			
-			Log(R.ActivityRunningSharePointDeleteUserAlert,
-			    new object[] { binder.RID, binder.RUser });
+			Log(R.ActivityRunningSharePointDeleteUserAlert, binder.RID, binder.RUser);
 			Progress = 30;
 			
 			try

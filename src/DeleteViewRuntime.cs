@@ -16,7 +16,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var binder = (arg as RuntimeEventArgs).Binder as DeleteViewBinder;
+            var binder = arg.Binder as DeleteViewBinder;
 
             Log(r.ActivityRunningSharePointDeleteView, binder.RView, binder.RList);
 

@@ -28,8 +28,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 			if (binder.DownloadType == DownloadType.Files)
 			{
 				string remoteFiles = binder.RRemoteFiles;
-				Log(R.ActivityRunningSharePointDownloadFiles,
-				    new object[] { remoteFiles, binder.RLocalFiles });
+				Log(R.ActivityRunningSharePointDownloadFiles, remoteFiles, binder.RLocalFiles);
 				
 				string localFiles = binder.RLocalFiles;
 				// A bare file name or mask has no directory, so it is rooted in the current
@@ -92,8 +91,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 						                             filter);
 
 					int total = files.Count;
-					Log(R.ActivityRunningSharePointDownloadTotal,
-					    (int) total);
+					Log(R.ActivityRunningSharePointDownloadTotal, total);
 					Progress = 35;
 
 					DataSet DS = null;
@@ -128,11 +126,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 							                                            localFiles,
 							                                            binder.PreserveFolderStructure);
 
-						Log(R.ActivityRunningSharePointDownloadFile,
-						    new object[] {
-						    	fileConstruct.FullName,
-						        fileConstruct.OutputFileName
-						    });
+						Log(R.ActivityRunningSharePointDownloadFile, fileConstruct.FullName, fileConstruct.OutputFileName);
 
 						if (!binder.OverwriteIfExist)
 						{
@@ -214,8 +208,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 				string destFile = binder.RDestination;
 				bool overwrite = binder.IsOverwrite;
 
-				Log(R.ActivityRunningSharePointDownloadFile,
-				    new object[] { fileUrl, destFile });
+				Log(R.ActivityRunningSharePointDownloadFile, fileUrl, destFile);
 				// The single-file path fails hard on an existing file, unlike the multi-file path,
 				// which only records it.
 				if (!overwrite && File.Exists(destFile))

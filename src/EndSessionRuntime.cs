@@ -14,13 +14,13 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             AmlParam param = args.Parameters;
 
-            BelveNex.Plugins.SharePoint.Binders.SharePoint.EndSessionBinder _binder = ((RuntimeEventArgs)args).Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.EndSessionBinder;
+            BelveNex.Plugins.SharePoint.Binders.SharePoint.EndSessionBinder _binder = args.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.EndSessionBinder;
 
             String _sessionName = _binder.SessionName;
 
             Progress = 30;
 
-            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointEndSession, new object[] { _sessionName });
+            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointEndSession, _sessionName);
 
             Action.Sessions.Remove(_sessionName);
 

@@ -15,7 +15,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             AmlParam param = arg.Parameters;
 
-            var _binder = ((RuntimeEventArgs)arg).Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.GetFilesBinder;
+            var _binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.GetFilesBinder;
             var libTitle = _binder.RLibrary;
             var _resultDataset = _binder.RDataset;
             var query = _binder.Query;
@@ -26,7 +26,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 query = @"<View Scope='Recursive'><RowLimit>25</RowLimit></View>";
             }
                 
-            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointGetFiles, new object[] {libTitle,  _resultDataset});
+            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointGetFiles, libTitle,  _resultDataset);
             var sharePointServer = base.GetSharePointServer(_binder);
 
             base.Progress = 30;

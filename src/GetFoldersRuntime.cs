@@ -26,9 +26,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            AmlParam p = (arg as RuntimeEventArgs).Parameters;
+            AmlParam p = arg.Parameters;
 
-            GetFoldersBinder b = (arg as RuntimeEventArgs).Binder as GetFoldersBinder;
+            GetFoldersBinder b = arg.Binder as GetFoldersBinder;
 
             string libTitle = b.RLibrary;
 

@@ -58,7 +58,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             // created under the given name.
             if (resultDataset == null)
             {
-                resultDataset = new global::BelveNex.Plugins.Types.DataSet("Id", "Title");
+                resultDataset = new DataSet("Id", "Title");
             }
             CreateDataset(name, resultDataset);
             Progress = 90;

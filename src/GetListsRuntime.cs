@@ -27,9 +27,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            AmlParam p = (arg as RuntimeEventArgs).Parameters;
+            AmlParam p = arg.Parameters;
 
-            GetListsBinder b = (arg as RuntimeEventArgs).Binder as GetListsBinder;
+            GetListsBinder b = arg.Binder as GetListsBinder;
 
             string listDataset = b.RDataset;
 

@@ -17,9 +17,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             AmlParam param = arg.Parameters;
 
-            var _binder = ((RuntimeEventArgs)arg).Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.GetRolesBinder;
+            var _binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.GetRolesBinder;
             var _resultDataset = _binder.RDataset;
-            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointGetRoles, new object[] { _resultDataset });
+            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointGetRoles, _resultDataset);
             var sharePointServer = base.GetSharePointServer(_binder);
             base.Progress = 30;
 
@@ -57,13 +57,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             DataSet resultDataset = new DataSet(new string[] { "Name", "Description", "RoleType", "Order" });
             foreach (RoleConstruct role in roles)
             {
-                resultDataset.Rows.Add(resultDataset.CreateRow(new object[] 
-                {
-                    role.Name,
-                    role.Description,
-                    role.RoleType,
-                    role.Order
-                }));
+                resultDataset.Rows.Add(resultDataset.CreateRow(role.Name, role.Description, role.RoleType, role.Order));
             }
 
             base.CreateDataset(_resultDataset, resultDataset);

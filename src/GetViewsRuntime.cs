@@ -19,7 +19,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var binder = (arg as RuntimeEventArgs).Binder as GetViewsBinder;
+            var binder = arg.Binder as GetViewsBinder;
             var result = binder.RResultDataset;
 
             Log(r.ActivityRunningSharePointGetViews, binder.RList, result);

@@ -19,8 +19,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 				arg.Binder as ListAuditLogsBinder;
 			string DStable = binder.RResultDataset;
 			
-			Log(R.ActivityRunningSharePointListAuditLogs,
-			    new object[] { binder.RSiteURL, DStable });
+			Log(R.ActivityRunningSharePointListAuditLogs, binder.RSiteURL, DStable);
 			Progress = 30;
 			
 			// Empty by default so the table below is still produced, without rows, when the call

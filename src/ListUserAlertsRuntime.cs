@@ -19,8 +19,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 				arg.Binder as ListUserAlertsBinder;
 			string DStable = binder.RResultDataset;
 			
-			Log(R.ActivityRunningSharePointListUserAlerts,
-			    new object[] { binder.RUser, DStable });
+			Log(R.ActivityRunningSharePointListUserAlerts, binder.RUser, DStable);
 			Progress = 30;
 			
 			// Starts as an empty list so the dataset can still be built if the call fails and

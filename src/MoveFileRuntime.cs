@@ -23,9 +23,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 		{
             #region Initialization
 
-            AmlParam p = (arg as RuntimeEventArgs).Parameters;
+            AmlParam p = arg.Parameters;
 
-            MoveFileBinder b = (arg as RuntimeEventArgs).Binder as MoveFileBinder;
+            MoveFileBinder b = arg.Binder as MoveFileBinder;
 
             string fileUrl = b.RURL;
             string destUrl = b.RDestination;

@@ -23,9 +23,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 		{
             #region Initialization
 
-			AmlParam p = (arg as RuntimeEventArgs).Parameters;
+			AmlParam p = arg.Parameters;
             
-			RenameFolderBinder b = (arg as RuntimeEventArgs).Binder as RenameFolderBinder;
+			RenameFolderBinder b = arg.Binder as RenameFolderBinder;
 			
 			string libTitle = b.RLibrary;
 

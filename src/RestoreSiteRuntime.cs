@@ -17,8 +17,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 			RestoreSiteBinder binder =
 				arg.Binder as RestoreSiteBinder;
 
-			Log(R.ActivityRunningSharePointRestoreSite,
-			    new object[] { binder.RRestoreURL, binder.RBackupFile });
+			Log(R.ActivityRunningSharePointRestoreSite, binder.RRestoreURL, binder.RBackupFile);
 			Progress = 30;
 			
 			// Checked before connecting, so a missing backup file fails fast without a server

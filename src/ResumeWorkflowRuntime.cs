@@ -15,7 +15,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var binder = (arg as RuntimeEventArgs).Binder as ResumeWorkflowBinder;
+            var binder = arg.Binder as ResumeWorkflowBinder;
 
             Log(r.ActivityRunningSharePointResumeWorkflow, binder.RInstanceID);
 

@@ -15,7 +15,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var binder = (arg as RuntimeEventArgs).Binder as SuspendWorkflowBinder;
+            var binder = arg.Binder as SuspendWorkflowBinder;
 
             Log(r.ActivityRunningSharePointSuspendWorkflow, binder.RInstanceID);
 

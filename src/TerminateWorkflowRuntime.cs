@@ -15,7 +15,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var binder = (arg as RuntimeEventArgs).Binder as TerminateWorkflowBinder;
+            var binder = arg.Binder as TerminateWorkflowBinder;
 
             Log(r.ActivityRunningSharePointTerminateWorkflow, binder.RInstanceID);
 

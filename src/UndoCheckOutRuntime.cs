@@ -22,9 +22,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 		{
             #region Initialization
 
-            AmlParam p = (arg as RuntimeEventArgs).Parameters;
+            AmlParam p = arg.Parameters;
 
-            UndoCheckOutBinder b = (arg as RuntimeEventArgs).Binder as UndoCheckOutBinder;
+            UndoCheckOutBinder b = arg.Binder as UndoCheckOutBinder;
 
             string fileUrl = b.RUrl;
 

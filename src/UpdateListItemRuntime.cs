@@ -29,7 +29,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             var cellData = new List<CellDataConstruct>();
 
             //Evaluate Strings
-            foreach (var item in (binder).DataList)
+            foreach (var item in binder.DataList)
             {
                 // Names and values are evaluated in place on the binder's items before they are
                 // sent.

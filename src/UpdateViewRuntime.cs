@@ -17,7 +17,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var binder = (arg as RuntimeEventArgs).Binder as UpdateViewBinder;
+            var binder = arg.Binder as UpdateViewBinder;
 
             Log(r.ActivityRunningSharePointUpdateView, binder.RView, binder.RList);
 

@@ -23,7 +23,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var binder = (arg as RuntimeEventArgs).Binder as UploadFilesBinder;
+            var binder = arg.Binder as UploadFilesBinder;
 
             if (binder.UploadType == a.UploadType.Local)
             {
