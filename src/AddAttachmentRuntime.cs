@@ -18,7 +18,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            AmlParam parm = arg.Parameters;
             AddAttachmentBinder binder = arg.Binder as AddAttachmentBinder;
             string listName = binder.RTitle;
             string itemId = binder.RId;

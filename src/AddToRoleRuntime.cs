@@ -16,7 +16,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 	{
 		protected override void ExecuteStep(ExecuteArgs arg)
 		{
-			AmlParam parms = arg.Parameters;
             // The cast yields null for any other binder type, and the reads below would then
             // throw.
             AddToRoleBinder binder = arg.Binder as AddToRoleBinder;

@@ -37,8 +37,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                     Resources.Plugins.SharePoint.R.ErrorFileAlreadyExist_f, backupFile);
             }
 
-            List<AuditConstruct> audits = new List<AuditConstruct>();
-
             try
             {
                 ISharePointServer sharePoint = new SharePointServer2013();

@@ -14,8 +14,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            AmlParam param = arg.Parameters;
-
             CheckInBinder _binder = arg.Binder as CheckInBinder;
 
             var source = _binder.Source;

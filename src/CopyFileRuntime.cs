@@ -23,8 +23,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 		{
             #region Initialization
 
-            AmlParam p = arg.Parameters;
-
             CopyFileBinder b = arg.Binder as CopyFileBinder;
 
             string fileUrl = b.RURL;

@@ -23,8 +23,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            AmlParam p = arg.Parameters;
-
             CreateFolderBinder b = arg.Binder as CreateFolderBinder;
 
             string libTitle = b.RLibrary;

@@ -25,8 +25,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            AmlParam p = arg.Parameters;
-
             CreateListBinder b = arg.Binder as CreateListBinder;
 
             string listTitle = b.RList;

@@ -14,8 +14,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            AmlParam param = arg.Parameters;
-
             BelveNex.Plugins.SharePoint.Binders.SharePoint.CreateSessionBinder _binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.CreateSessionBinder;
 
             String _siteUrl = _binder.RSiteUrl;

@@ -18,7 +18,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            AmlParam parameters = arg.Parameters;
             CreateSiteBinder binder = arg.Binder as CreateSiteBinder;
 
             String title = binder.RTitle;

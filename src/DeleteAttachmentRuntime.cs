@@ -26,10 +26,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            //setup parameters
-            AmlParam parameters = arg.Parameters;
-
-
             //get current activity binder
             DeleteAttachmentBinder binder = arg.Binder as DeleteAttachmentBinder;
             string listName = binder.RTitle;

@@ -13,8 +13,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            AmlParam param = arg.Parameters;
-
             var _binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.DeleteFileBinder; 
             var fileUrl = _binder.RURL;
 

@@ -23,8 +23,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            AmlParam p = arg.Parameters;
-
             DeleteFolderBinder b = arg.Binder as DeleteFolderBinder;
 
             string folder = b.RFolder;

@@ -23,8 +23,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initalization
 
-            AmlParam p = arg.Parameters;
-
             DeleteListBinder b = arg.Binder as DeleteListBinder;
 
             string listTitle = b.RList;

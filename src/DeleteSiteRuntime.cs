@@ -17,7 +17,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            AmlParam parameters = arg.Parameters;
             DeleteSiteBinder binder = arg.Binder as DeleteSiteBinder;
 
             String siteUrl = binder.RURL;

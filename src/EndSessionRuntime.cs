@@ -12,8 +12,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs args)
         {
-            AmlParam param = args.Parameters;
-
             BelveNex.Plugins.SharePoint.Binders.SharePoint.EndSessionBinder _binder = args.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.EndSessionBinder;
 
             String _sessionName = _binder.SessionName;

@@ -29,10 +29,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            //setup parameters
-            AmlParam parameters = arg.Parameters;
-
-
             //get current activity binder
             GetAttachmentsBinder binder = arg.Binder as GetAttachmentsBinder;
             string listName = binder.RTitle;

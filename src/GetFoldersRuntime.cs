@@ -26,8 +26,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            AmlParam p = arg.Parameters;
-
             GetFoldersBinder b = arg.Binder as GetFoldersBinder;
 
             string libTitle = b.RLibrary;

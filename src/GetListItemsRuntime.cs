@@ -14,7 +14,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            AmlParam parameters = arg.Parameters;
             GetListItemsBinder binder = arg.Binder as GetListItemsBinder;
 
             String listTitle = binder.RList;

@@ -27,8 +27,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            AmlParam p = arg.Parameters;
-
             GetListsBinder b = arg.Binder as GetListsBinder;
 
             string listDataset = b.RDataset;

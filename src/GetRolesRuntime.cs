@@ -15,8 +15,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            AmlParam param = arg.Parameters;
-
             var _binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.GetRolesBinder;
             var _resultDataset = _binder.RDataset;
             Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointGetRoles, _resultDataset);

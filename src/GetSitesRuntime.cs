@@ -19,7 +19,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            AmlParam parameters = arg.Parameters;
             GetSitesBinder binder = arg.Binder as GetSitesBinder;
 
             String name = binder.RDataset;

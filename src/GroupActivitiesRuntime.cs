@@ -19,7 +19,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var parameters = arg.Parameters;
             var binder = arg.Binder as GetGroupsBinder;
             string rDataset = binder.RDataset;
 
@@ -77,7 +76,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var parameters = arg.Parameters;
             var binder = arg.Binder as GetUsersBinder;
             string groupId = binder.RId;
             string rDataset = binder.RDataset;
@@ -133,7 +131,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var parameters = arg.Parameters;
             var binder = arg.Binder as CreateGroupBinder;
             string title = binder.RTitle;
             string description = binder.Description;
@@ -183,7 +180,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var parameters = arg.Parameters;
             var binder = arg.Binder as DeleteGroupBinder;
             string groupId = binder.RId;
 
@@ -226,7 +222,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var parameters = arg.Parameters;
             var binder = arg.Binder as UpdateGroupBinder;
             string groupId = binder.RID;
             string title = binder.Title;
@@ -273,7 +268,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var parameters = arg.Parameters;
             var binder = arg.Binder as AddUserToGroupBinder;
             string groupId = binder.RId;
             string title = binder.RTitle;
@@ -324,7 +318,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var parameters = arg.Parameters;
             var binder = arg.Binder as RemoveUserFromGroupBinder;
             string groupId = binder.RID;
             string userId = string.Empty;

@@ -23,8 +23,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 		{
             #region Initialization
 
-            AmlParam p = arg.Parameters;
-
             MoveFileBinder b = arg.Binder as MoveFileBinder;
 
             string fileUrl = b.RURL;

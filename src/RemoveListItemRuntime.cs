@@ -16,7 +16,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            AmlParam parameters = arg.Parameters;
             RemoveListItemBinder binder = arg.Binder as RemoveListItemBinder;
 
             String listTitle = binder.RList;

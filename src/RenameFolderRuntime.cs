@@ -23,8 +23,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 		{
             #region Initialization
 
-			AmlParam p = arg.Parameters;
-            
 			RenameFolderBinder b = arg.Binder as RenameFolderBinder;
 			
 			string libTitle = b.RLibrary;

@@ -17,7 +17,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var parameters = arg.Parameters;
             var binder = arg.Binder as CreateRoleBinder;
             string name = binder.RName;
             string permission = binder.RPermission;
@@ -69,7 +68,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var parameters = arg.Parameters;
             var binder = arg.Binder as DeleteRoleBinder;
             string roleName = binder.RName;
 
@@ -112,7 +110,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var parameters = arg.Parameters;
             var binder = arg.Binder as UpdateRoleBinder;
             string roleName = binder.RName;
             string newName = binder.NewName;

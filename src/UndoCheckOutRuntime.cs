@@ -22,8 +22,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 		{
             #region Initialization
 
-            AmlParam p = arg.Parameters;
-
             UndoCheckOutBinder b = arg.Binder as UndoCheckOutBinder;
 
             string fileUrl = b.RUrl;

@@ -17,7 +17,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            AmlParam parameters = arg.Parameters;
             UpdateListItemBinder binder = arg.Binder as UpdateListItemBinder;
 
             String title = binder.RList;

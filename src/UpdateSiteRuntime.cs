@@ -17,7 +17,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            AmlParam parameters = arg.Parameters;
             UpdateSiteBinder binder = arg.Binder as UpdateSiteBinder;
 
             string title = binder.Title;

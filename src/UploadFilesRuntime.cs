@@ -83,7 +83,6 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                         // breaking out, so Progress and the dataset step still run after the loop.
                         if (IsTaskAborting) continue;
 
-                        Action action = null;
                         var fileConstruct = new FileConstruct();
                         fileConstruct.Result = true;
                         fileConstruct.FullName = filaName;
@@ -107,15 +106,13 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                         // receives the error instead of it ending the whole upload.
                         if (!binder.OverwriteIfExist)
                         {
-                            bool exists = false;
-                            exists = sharePoint.FileExist(fileConstruct.OutputFileName);
+                            bool exists = sharePoint.FileExist(fileConstruct.OutputFileName);
 
                             if (exists)
                             {
                                 fileConstruct.Result = false;
                                 fileConstruct.Error = string.Format(r.ErrorFileAlreadyExist_f, fileConstruct.OutputFileName);
-                                if (action == null) action = () => { throw new ActivityException(a.SharePointError.RemoteFileAlreadyExist, fileConstruct.Error); };
-                                Muffle(action);
+                                Muffle(() => { throw new ActivityException(a.SharePointError.RemoteFileAlreadyExist, fileConstruct.Error); });
                             }
                         }
 
