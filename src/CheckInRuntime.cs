@@ -14,15 +14,15 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            CheckInBinder _binder = arg.Binder as CheckInBinder;
+            CheckInBinder binder = arg.Binder as CheckInBinder;
 
-            var source = _binder.Source;
-            var fileUrl = _binder.RURL;
-            var comment = _binder.Comment;
-            var checkinType = _binder.CheckinType.ToString();
+            var source = binder.Source;
+            var fileUrl = binder.RURL;
+            var comment = binder.Comment;
+            var checkinType = binder.CheckinType.ToString();
 
             Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointCheckIn1, fileUrl);
-            var sharePointServer = base.GetSharePointServer(_binder);
+            var sharePointServer = base.GetSharePointServer(binder);
             Progress = 30;
 
             try

@@ -14,12 +14,12 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            CheckOutBinder _binder = arg.Binder as CheckOutBinder;
+            CheckOutBinder binder = arg.Binder as CheckOutBinder;
 
-            var fileUrl = _binder.RURL;
+            var fileUrl = binder.RURL;
 
             Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointCheckOut, fileUrl);
-            var sharePointServer = base.GetSharePointServer(_binder);
+            var sharePointServer = base.GetSharePointServer(binder);
 
             Progress = 30;
             try

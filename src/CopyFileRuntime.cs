@@ -23,17 +23,17 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 		{
             #region Initialization
 
-            CopyFileBinder b = arg.Binder as CopyFileBinder;
+            CopyFileBinder binder = arg.Binder as CopyFileBinder;
 
-            string fileUrl = b.RURL;
+            string fileUrl = binder.RURL;
 
-            string destUrl = b.RDestination;
+            string destUrl = binder.RDestination;
 
-            var overwrite = b.EnableOverwrite;
+            var overwrite = binder.EnableOverwrite;
 
             Log(R.ActivityRunningSharePointCopyFile, fileUrl, destUrl);
 
-            ServerConstruct server = GetSharePointServer(b);
+            ServerConstruct server = GetSharePointServer(binder);
 
             Progress = 30;
 

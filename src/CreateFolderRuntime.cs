@@ -23,15 +23,15 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            CreateFolderBinder b = arg.Binder as CreateFolderBinder;
+            CreateFolderBinder binder = arg.Binder as CreateFolderBinder;
 
-            string libTitle = b.RLibrary;
-            string folder = b.RFolder;
-            string url = b.URL;
+            string libTitle = binder.RLibrary;
+            string folder = binder.RFolder;
+            string url = binder.URL;
 
             Log(R.ActivityRunningSharePointCreateFolder, folder, libTitle);
 
-            ServerConstruct server = GetSharePointServer(b);
+            ServerConstruct server = GetSharePointServer(binder);
 
             Progress = 30;
 

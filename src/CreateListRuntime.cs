@@ -25,23 +25,23 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            CreateListBinder b = arg.Binder as CreateListBinder;
+            CreateListBinder binder = arg.Binder as CreateListBinder;
 
-            string listTitle = b.RList;
+            string listTitle = binder.RList;
             // The template and launch option are sent as enum names in text.
-            string templateType = b.TemplateType.ToString();
-            string launchOption = b.LaunchOption.ToString();
-            string listDescription = b.Description;
+            string templateType = binder.TemplateType.ToString();
+            string launchOption = binder.LaunchOption.ToString();
+            string listDescription = binder.Description;
             string enableAttachments = String.Empty;
             string enableFolderCreation = String.Empty;
             string enableVersioning = String.Empty;
 
             // The three switches are sent as "YES" or "NO" text rather than booleans.
-            if (b.EnableAttachments) enableAttachments = "YES"; else enableAttachments = "NO";
+            if (binder.EnableAttachments) enableAttachments = "YES"; else enableAttachments = "NO";
 
-            if (b.EnableFolderCreate) enableFolderCreation = "YES"; else enableFolderCreation = "NO";
+            if (binder.EnableFolderCreate) enableFolderCreation = "YES"; else enableFolderCreation = "NO";
 
-            if (b.EnableVersioning) enableVersioning = "YES"; else enableVersioning = "NO";
+            if (binder.EnableVersioning) enableVersioning = "YES"; else enableVersioning = "NO";
 
             // An empty template name is logged as GenericList, but the empty value itself is still
             // what is sent.
@@ -54,7 +54,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 Log(R.ActivityRunningSharePointCreateList, listTitle, "GenericList");
             }
 
-            ServerConstruct server = GetSharePointServer(b);
+            ServerConstruct server = GetSharePointServer(binder);
 
             ListConstruct spList = new ListConstruct();
             spList.Title = listTitle;
@@ -67,7 +67,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 
             spList.Fields = new List<ColumnConstruct>();
 
-            foreach (ColumnConstruct f in b.FieldList)
+            foreach (ColumnConstruct f in binder.FieldList)
             {
                 // Each column's schema text is evaluated before sending, and the result is written
                 // back onto the binder's own column object.

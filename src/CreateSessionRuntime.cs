@@ -14,56 +14,56 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            BelveNex.Plugins.SharePoint.Binders.SharePoint.CreateSessionBinder _binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.CreateSessionBinder;
+            BelveNex.Plugins.SharePoint.Binders.SharePoint.CreateSessionBinder binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.CreateSessionBinder;
 
-            String _siteUrl = _binder.RSiteUrl;
-            String _sessionName = _binder.SessionName;
+            String siteUrl = binder.RSiteUrl;
+            String sessionName = binder.SessionName;
 
-            var serverType = _binder.ServerVersion;
+            var serverType = binder.ServerVersion;
 
             var authUserName = string.Empty;
             var authPassword = string.Empty;
             var authDomain = string.Empty;
-            var authenticationMode = _binder.AuthType;
+            var authenticationMode = binder.AuthType;
 
             // Which credentials are kept depends on server type and auth mode; in the other cases
             // they remain empty strings.
             if (serverType == ServerType.ObjectModel)
             {
-                if (_binder.ObjAuthMode == ObjectModelAuthMode.CredentialsWithKdc || _binder.ObjAuthMode == ObjectModelAuthMode.UseCredentials)
+                if (binder.ObjAuthMode == ObjectModelAuthMode.CredentialsWithKdc || binder.ObjAuthMode == ObjectModelAuthMode.UseCredentials)
                 {
-                    authUserName = _binder.RUserName;
-                    authPassword = _binder.RUserPassword;
-                    authDomain = _binder.RDomain;
+                    authUserName = binder.RUserName;
+                    authPassword = binder.RUserPassword;
+                    authDomain = binder.RDomain;
                 }
             }
             else if (serverType == ServerType.SharePointOnline)
             {
-                authUserName = _binder.RUserName;
-                authPassword = _binder.RUserPassword;
+                authUserName = binder.RUserName;
+                authPassword = binder.RUserPassword;
             }
             else
             {
-                if (_binder.WebAuthMode != WebServiceAuthMode.UseDefaultCreds)
+                if (binder.WebAuthMode != WebServiceAuthMode.UseDefaultCreds)
                 {
-                    authUserName = _binder.RUserName;
-                    authPassword = _binder.RUserPassword;
-                    authDomain = _binder.RDomain;
+                    authUserName = binder.RUserName;
+                    authPassword = binder.RUserPassword;
+                    authDomain = binder.RDomain;
                 }
             }
 
             int timeout;
             // An empty timeout stores 0; a non-numeric value throws a FormatException.
-            if (!string.IsNullOrWhiteSpace(_binder.Timeout))
-                timeout = Convert.ToInt32(_binder.Timeout);
+            if (!string.IsNullOrWhiteSpace(binder.Timeout))
+                timeout = Convert.ToInt32(binder.Timeout);
             else
                 timeout = 0;
 
-            var ignoreServerCertificate = _binder.IgnoreServerCertificate;
-            var certificateFilePath = _binder.Certificate;
+            var ignoreServerCertificate = binder.IgnoreServerCertificate;
+            var certificateFilePath = binder.Certificate;
 
             var proxy = new Constructs.ProxyConstruct();
-            proxy.Type = _binder.ProxyType;
+            proxy.Type = binder.ProxyType;
             // Windows default proxy settings are stored as no proxy.
             if (proxy.Type == ProxyType.SystemDefault)
             {
@@ -71,30 +71,30 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             }
             else if (proxy.Type == ProxyType.Custom)
             {
-                proxy.Server = _binder.RProxyServer;
+                proxy.Server = binder.RProxyServer;
 
                 // An empty custom port falls back to 808.
-                if (!string.IsNullOrWhiteSpace(_binder.ProxyPort))
-                    proxy.Port = Convert.ToInt32(_binder.ProxyPort);
+                if (!string.IsNullOrWhiteSpace(binder.ProxyPort))
+                    proxy.Port = Convert.ToInt32(binder.ProxyPort);
                 else
                     proxy.Port = 808;
 
                 // Proxy credentials are kept only when both user and password are given.
-                if (!string.IsNullOrWhiteSpace(_binder.ProxyUser) && !string.IsNullOrWhiteSpace(_binder.ProxyPassword))
+                if (!string.IsNullOrWhiteSpace(binder.ProxyUser) && !string.IsNullOrWhiteSpace(binder.ProxyPassword))
                 {
-                    proxy.Username = _binder.ProxyUser;
-                    proxy.Password = _binder.ProxyPassword;
+                    proxy.Username = binder.ProxyUser;
+                    proxy.Password = binder.ProxyPassword;
                 }
             }
             Progress = 30;
 
-            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointCreateSession, _sessionName, _siteUrl);
+            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointCreateSession, sessionName, siteUrl);
             
             Progress = 90;
 
             Constructs.ServerConstruct server = new Constructs.ServerConstruct();
 
-            server.SiteURL = _siteUrl;
+            server.SiteURL = siteUrl;
             server.Version = serverType;
 
             server.AuthenticationMode = authenticationMode;
@@ -108,7 +108,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 
             // Dictionary-style Add; reusing a session name that is already open likely throws
             // rather than replacing it.
-            Action.Sessions.Add(_sessionName, server);
+            Action.Sessions.Add(sessionName, server);
             Progress = 90;
         }
     }

@@ -13,11 +13,11 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var _binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.DeleteFileBinder; 
-            var fileUrl = _binder.RURL;
+            var binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.DeleteFileBinder; 
+            var fileUrl = binder.RURL;
 
             Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointDeleteFile, fileUrl);
-            var sharePointServer = base.GetSharePointServer(_binder);
+            var sharePointServer = base.GetSharePointServer(binder);
             base.Progress = 30;
 
             try

@@ -23,13 +23,13 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            DeleteFolderBinder b = arg.Binder as DeleteFolderBinder;
+            DeleteFolderBinder binder = arg.Binder as DeleteFolderBinder;
 
-            string folder = b.RFolder;
+            string folder = binder.RFolder;
 
             Log(R.ActivityRunningSharePointDeleteFolder, folder);
 
-            ServerConstruct server = GetSharePointServer(b);
+            ServerConstruct server = GetSharePointServer(binder);
 
             Progress = 30;
 

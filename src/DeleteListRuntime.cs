@@ -23,13 +23,13 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initalization
 
-            DeleteListBinder b = arg.Binder as DeleteListBinder;
+            DeleteListBinder binder = arg.Binder as DeleteListBinder;
 
-            string listTitle = b.RList;
+            string listTitle = binder.RList;
 
             Log(R.ActivityRunningSharePointDeleteList, listTitle);
 
-            ServerConstruct server = GetSharePointServer(b);
+            ServerConstruct server = GetSharePointServer(binder);
 
             Progress = 30;
 

@@ -12,15 +12,15 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         /// </summary>
         protected override void ExecuteStep(ExecuteArgs args)
         {
-            BelveNex.Plugins.SharePoint.Binders.SharePoint.EndSessionBinder _binder = args.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.EndSessionBinder;
+            BelveNex.Plugins.SharePoint.Binders.SharePoint.EndSessionBinder binder = args.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.EndSessionBinder;
 
-            String _sessionName = _binder.SessionName;
+            String sessionName = binder.SessionName;
 
             Progress = 30;
 
-            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointEndSession, _sessionName);
+            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointEndSession, sessionName);
 
-            Action.Sessions.Remove(_sessionName);
+            Action.Sessions.Remove(sessionName);
 
             Progress = 60;
         }

@@ -13,10 +13,10 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var _binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.GetFilesBinder;
-            var libTitle = _binder.RLibrary;
-            var _resultDataset = _binder.RDataset;
-            var query = _binder.Query;
+            var binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.GetFilesBinder;
+            var libTitle = binder.RLibrary;
+            var datasetName = binder.RDataset;
+            var query = binder.Query;
 
             if (string.IsNullOrEmpty(query))
             {
@@ -24,8 +24,8 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 query = @"<View Scope='Recursive'><RowLimit>25</RowLimit></View>";
             }
                 
-            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointGetFiles, libTitle,  _resultDataset);
-            var sharePointServer = base.GetSharePointServer(_binder);
+            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointGetFiles, libTitle,  datasetName);
+            var sharePointServer = base.GetSharePointServer(binder);
 
             base.Progress = 30;
 
@@ -65,7 +65,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 
             base.Progress = 85;
 
-            base.CreateDataset(_resultDataset, resultDataset);
+            base.CreateDataset(datasetName, resultDataset);
             base.Progress = 90;
         }
     }

@@ -26,15 +26,15 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            GetFoldersBinder b = arg.Binder as GetFoldersBinder;
+            GetFoldersBinder binder = arg.Binder as GetFoldersBinder;
 
-            string libTitle = b.RLibrary;
+            string libTitle = binder.RLibrary;
 
-            string strDataset = b.RDataset;
+            string strDataset = binder.RDataset;
 
             Log(R.ActivityRunningSharePointGetFolders, libTitle, strDataset);
 
-            ServerConstruct server = GetSharePointServer(b);
+            ServerConstruct server = GetSharePointServer(binder);
 
             Progress = 30;
 

@@ -27,13 +27,13 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             #region Initialization
 
-            GetListsBinder b = arg.Binder as GetListsBinder;
+            GetListsBinder binder = arg.Binder as GetListsBinder;
 
-            string listDataset = b.RDataset;
+            string listDataset = binder.RDataset;
 
             Log(R.ActivityRunningSharePointGetLists, listDataset);
 
-            ServerConstruct server = GetSharePointServer(b);
+            ServerConstruct server = GetSharePointServer(binder);
 
             Progress = 30;
 

@@ -15,10 +15,10 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
     {
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            var _binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.GetRolesBinder;
-            var _resultDataset = _binder.RDataset;
-            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointGetRoles, _resultDataset);
-            var sharePointServer = base.GetSharePointServer(_binder);
+            var binder = arg.Binder as BelveNex.Plugins.SharePoint.Binders.SharePoint.GetRolesBinder;
+            var datasetName = binder.RDataset;
+            Log(Resources.Plugins.SharePoint.R.ActivityRunningSharePointGetRoles, datasetName);
+            var sharePointServer = base.GetSharePointServer(binder);
             base.Progress = 30;
 
             List<RoleConstruct> roles = new List<RoleConstruct>();
@@ -58,7 +58,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 resultDataset.Rows.Add(resultDataset.CreateRow(role.Name, role.Description, role.RoleType, role.Order));
             }
 
-            base.CreateDataset(_resultDataset, resultDataset);
+            base.CreateDataset(datasetName, resultDataset);
             base.Progress = 90;
         }
 

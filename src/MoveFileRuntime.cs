@@ -23,17 +23,17 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 		{
             #region Initialization
 
-            MoveFileBinder b = arg.Binder as MoveFileBinder;
+            MoveFileBinder binder = arg.Binder as MoveFileBinder;
 
-            string fileUrl = b.RURL;
-            string destUrl = b.RDestination;
+            string fileUrl = binder.RURL;
+            string destUrl = binder.RDestination;
             // The move option goes to the server call as its enum name in text, so renaming enum
             // members changes what is sent.
-            string moveOptions = b.MoveOperation.ToString();
+            string moveOptions = binder.MoveOperation.ToString();
 
             Log(R.ActivityRunningSharePointMoveFile, fileUrl, destUrl);
 
-            ServerConstruct server = GetSharePointServer(b);
+            ServerConstruct server = GetSharePointServer(binder);
 
             Progress = 30;
 

@@ -23,19 +23,19 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 		{
             #region Initialization
 
-			RenameFolderBinder b = arg.Binder as RenameFolderBinder;
+			RenameFolderBinder binder = arg.Binder as RenameFolderBinder;
 			
-			string libTitle = b.RLibrary;
+			string libTitle = binder.RLibrary;
 
-			string folder = b.RFolder;
+			string folder = binder.RFolder;
             
-			string newName = b.RNewName;
+			string newName = binder.RNewName;
             
-            string folderUrl = b.URL;
+            string folderUrl = binder.URL;
 
             Log(R.ActivityRunningSharePointRenameFolder, folder, newName, libTitle);
 
-            ServerConstruct server = GetSharePointServer(b);
+            ServerConstruct server = GetSharePointServer(binder);
 
             Progress = 30;
 

@@ -22,13 +22,13 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 		{
             #region Initialization
 
-            UndoCheckOutBinder b = arg.Binder as UndoCheckOutBinder;
+            UndoCheckOutBinder binder = arg.Binder as UndoCheckOutBinder;
 
-            string fileUrl = b.RUrl;
+            string fileUrl = binder.RUrl;
 
             Log(R.ActivityRunningSharePointUndoCheckOut, fileUrl);
 
-            ServerConstruct server = GetSharePointServer(b);
+            ServerConstruct server = GetSharePointServer(binder);
 
             Progress = 30;
 
