@@ -52,13 +52,13 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             else
                 Log(R.ActivityRunningSharePointAddToRole, construct.RoleName, "group with id", construct.GroupId);
 
-            var sPserver = GetSharePointServer(binder);
+            var server = GetSharePointServer(binder);
 
 			Progress = 30;
 
             try
             {
-                var sharePoint = GetISharePoint(sPserver);
+                var sharePoint = GetISharePoint(server);
 
                 ThreadExecution.Execute(() => sharePoint.AddPermission(construct), this);
             }
@@ -74,7 +74,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 {
                     Role = construct.RoleName,
                     Activity = R.ActivityLabelSharePointAddToRole,
-                    Url = sPserver.SiteURL
+                    Url = server.SiteURL
                 };
 
                 GetException(ex, errArgs);

@@ -36,7 +36,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             // An empty language falls back to 1033.
             if (String.IsNullOrEmpty(language)) language = "1033";
 
-            bool UsePermission = binder.UsePermission;
+            bool usePermission = binder.UsePermission;
             string name = binder.Dataset;
 
             Log(R.ActivityRunningSharePointCreateSite, title, template);
@@ -55,7 +55,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             spSite.WebTemplate = template.Trim();
             spSite.Url =  url;
             spSite.Language = language;
-            spSite.UseSamePermissionsAsParentSite = UsePermission;
+            spSite.UseSamePermissionsAsParentSite = usePermission;
 
             Progress = 30;
 

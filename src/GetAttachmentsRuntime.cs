@@ -43,13 +43,13 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 
             
             //get attachments
-            List<AttachmentDataset> lists = new List<AttachmentDataset>();
+            List<AttachmentDataset> attachments = new List<AttachmentDataset>();
 
             try
             {
                 ISharePoint sharePoint = GetISharePoint(construct);
                 ThreadExecution.Execute(() =>
-                                        lists = sharePoint.GetAttachments(listName, itemId), 
+                                        attachments = sharePoint.GetAttachments(listName, itemId), 
                                         this);
             }
             catch (AmAbortException)
@@ -73,9 +73,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             //build the data
             DataSet data = new DataSet(new string[] { "Name", "ServerRelativeUrl", "Created", "Modified" });
 
-            foreach (AttachmentDataset l in lists)
+            foreach (AttachmentDataset attachment in attachments)
             {
-                data.Rows.Add(data.CreateRow(l.Name, l.ServerRelativeUrl, l.Created, l.Modified));
+                data.Rows.Add(data.CreateRow(attachment.Name, attachment.ServerRelativeUrl, attachment.Created, attachment.Modified));
             }
 
             // The dataset is created even when the item has no attachments.

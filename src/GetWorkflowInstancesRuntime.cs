@@ -91,9 +91,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             //build the data
             DataSet data = new DataSet(new string[] { "WorkflowName", "Status", "InstanceCreated", "ID", "LastUpdated" });
 
-            foreach (WorkflowInstanceDataset i in workflowResults)
+            foreach (WorkflowInstanceDataset instance in workflowResults)
             {
-                data.Rows.Add(data.CreateRow(i.WorkflowName, i.Status, i.InstanceCreated, i.ID, i.LastUpdated));
+                data.Rows.Add(data.CreateRow(instance.WorkflowName, instance.Status, instance.InstanceCreated, instance.ID, instance.LastUpdated));
             }
             
             // With no results, the dataset is still created, holding only its columns.

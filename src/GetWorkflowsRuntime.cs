@@ -81,9 +81,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             //build the data
             DataSet data = new DataSet(new string[] { "Name", "Description", "WorkflowType", "ID", "PlatformType" });
 
-            foreach (WorkflowDataset i in workflowResults)
+            foreach (WorkflowDataset workflow in workflowResults)
             {
-                data.Rows.Add(data.CreateRow(i.Name, i.Description, i.WorkflowType, i.ID, i.PlatformType));
+                data.Rows.Add(data.CreateRow(workflow.Name, workflow.Description, workflow.WorkflowType, workflow.ID, workflow.PlatformType));
             }
 
             // An empty result still produces a dataset that has the columns and no rows.

@@ -24,7 +24,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 			
 			// Starts as an empty list so the dataset can still be built if the call fails and
 			// GetException does not throw.
-			List<UserAlertDatasetConstruct> auditResults =
+			List<UserAlertDatasetConstruct> alertResults =
 				new List<UserAlertDatasetConstruct>();
 			try
 			{
@@ -37,10 +37,10 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 				else
 					userEmail = binder.RUser;
 
-				// The lambda replaces auditResults, so the result is read only after Execute
+				// The lambda replaces alertResults, so the result is read only after Execute
 				// returns.
 				ThreadExecution.Execute(
-					() => auditResults = sharePoint.ListUserAlerts(
+					() => alertResults = sharePoint.ListUserAlerts(
 						binder.SiteURL, userLogin, userEmail), this);
 			}
 			catch (AmAbortException)
@@ -62,23 +62,23 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 				typeof(UserAlertDatasetConstruct)
 			);
 
-			foreach (UserAlertDatasetConstruct audit in auditResults)			
+			foreach (UserAlertDatasetConstruct alert in alertResults)			
 				DS.Rows.Add(DS.CreateRow(
 
-					audit.AlertFrequency,
-					audit.AlertType,
-					audit.AlwaysNotify,
-					audit.DeliveryChannels,
-					audit.EventType,
-					audit.Filter,
-					audit.ID,
-					audit.Item,
-					audit.ItemID,
-					audit.List,
-					audit.ListID,
-					audit.Status,
-					audit.Title,
-					audit.User
+					alert.AlertFrequency,
+					alert.AlertType,
+					alert.AlwaysNotify,
+					alert.DeliveryChannels,
+					alert.EventType,
+					alert.Filter,
+					alert.ID,
+					alert.Item,
+					alert.ItemID,
+					alert.List,
+					alert.ListID,
+					alert.Status,
+					alert.Title,
+					alert.User
 				));
 
 			// The dataset is created even when no alerts came back, giving an empty table.

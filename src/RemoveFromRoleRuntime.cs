@@ -54,13 +54,13 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             else
                 Log(R.ActivityRunningSharePointRemoveFromRole, "group with id", parms.GetString("ID"));
 
-            var sPserver = GetSharePointServer(binder);
+            var server = GetSharePointServer(binder);
 
 			Progress = 30;
 
             try
             {
-                var sharePoint = GetISharePoint(sPserver);
+                var sharePoint = GetISharePoint(server);
 
                 ThreadExecution.Execute(() => sharePoint.RemovePermission(construct), this);
             }
@@ -76,7 +76,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 var errArgs = new ErrorArgs
                 {
                     Activity = R.ActivityLabelSharePointRemoveFromRole,
-                    Url = sPserver.SiteURL
+                    Url = server.SiteURL
                 };
 
                 GetException(ex, errArgs);

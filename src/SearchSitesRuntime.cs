@@ -75,9 +75,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             //build the data
             DataSet data = new DataSet(new string[] { "Author", "IsDocument", "Path", "SiteName", "Size", "Title", "Write" });
 
-            foreach (SearchResultConstruct r in searchResults)
+            foreach (SearchResultConstruct result in searchResults)
             {
-                data.Rows.Add(data.CreateRow(r.Author, r.IsDocument, r.Path, r.SiteName, r.Size, r.Title, r.Write));
+                data.Rows.Add(data.CreateRow(result.Author, result.IsDocument, result.Path, result.SiteName, result.Size, result.Title, result.Write));
             }
                                
             // With no hits the dataset is still created with its columns and no rows.

@@ -9,7 +9,7 @@ using BelveNex.Plugins.SharePoint.Constructs;
 using BelveNex.Plugins.SharePoint.Core;
 using BelveNex.Plugins.Types;
 using r = BelveNex.Resources.Plugins.SharePoint.R;
-using a = BelveNex.Plugins.SharePoint.Actions;
+using BelveNex.Plugins.SharePoint.Actions;
 using BelveNex.Utilities.v10.Filter;
 
 namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
@@ -25,7 +25,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
         {
             var binder = arg.Binder as UploadFilesBinder;
 
-            if (binder.UploadType == a.UploadType.Local)
+            if (binder.UploadType == UploadType.Local)
             {
                 Log(r.ActivityRunningSharePointUploadFiles, binder.RLocalFiles, binder.RRemoteFiles);
 
@@ -38,7 +38,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 {
                     if (!Directory.Exists(folderPath))
                     {
-                        throw new ActivityException(a.SharePointError.LocalFolderNotExist, r.ErrorFolderNotExist);
+                        throw new ActivityException(SharePointError.LocalFolderNotExist, r.ErrorFolderNotExist);
                     }
                 }
                 else
@@ -77,7 +77,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                     var libraryRelativeUrl = sharePoint.GetLibraryRelativeUrl(libraryName);
                     var remotefilesPath = Utilities.GetRemoteFilesPath(binder.RRemoteFiles, libraryRelativeUrl);
 
-                    foreach (var filaName in fileLists)
+                    foreach (var fileName in fileLists)
                     {
                         // When the task is aborting, the remaining files are skipped instead of
                         // breaking out, so Progress and the dataset step still run after the loop.
@@ -85,7 +85,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 
                         var fileConstruct = new FileConstruct();
                         fileConstruct.Result = true;
-                        fileConstruct.FullName = filaName;
+                        fileConstruct.FullName = fileName;
 
                         if (Progress < 85) Progress += 1;
                         fileConstruct.OutputFileName = Utilities.GenerateOutputFileNameForUpload(inputPath,
@@ -112,7 +112,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                             {
                                 fileConstruct.Result = false;
                                 fileConstruct.Error = string.Format(r.ErrorFileAlreadyExist_f, fileConstruct.OutputFileName);
-                                Muffle(() => { throw new ActivityException(a.SharePointError.RemoteFileAlreadyExist, fileConstruct.Error); });
+                                Muffle(() => { throw new ActivityException(SharePointError.RemoteFileAlreadyExist, fileConstruct.Error); });
                             }
                         }
 
@@ -153,7 +153,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                     //all files were filtered, no files to upload
                     if (totalFiles == 0)
                     {
-                        Muffle(() => { throw new ActivityException(a.SharePointError.UnableToUploadLocalFiles, r.ErrorNoFilesWereUploaded); });
+                        Muffle(() => { throw new ActivityException(SharePointError.UnableToUploadLocalFiles, r.ErrorNoFilesWereUploaded); });
                     }
                 }
                 catch (AmAbortException) { throw; }
@@ -174,7 +174,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 Log(r.ActivityRunningSharePointUploadFile, sourceFile, fileUrl);
 
                 if (!File.Exists(sourceFile))
-                    throw new ActivityException(a.SharePointError.LocalFileNotExist, r.ErrorFileNotExist_f, sourceFile);
+                    throw new ActivityException(SharePointError.LocalFileNotExist, r.ErrorFileNotExist_f, sourceFile);
 
                 var server = GetSharePointServer(binder);
                 Progress = 30;

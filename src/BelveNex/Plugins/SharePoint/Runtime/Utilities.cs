@@ -62,7 +62,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime
         /// Builds the remote target path for an upload, creating the remote folder when it is
         /// absent; '*' and '?' in the output name are filled from the local file name.
         /// </summary>
-        public static string GenerateOutputFileNameForUpload(string inputPath, string inputFilePath, string outputPath, bool preserveFolderStructure, String library, ISharePoint ftpClient)
+        public static string GenerateOutputFileNameForUpload(string inputPath, string inputFilePath, string outputPath, bool preserveFolderStructure, String library, ISharePoint sharePoint)
         {
             string result = string.Empty;
             try
@@ -103,9 +103,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime
                 result = result.Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
                 result = result.Replace("//", Path.AltDirectorySeparatorChar.ToString());
 
-                if (!ftpClient.FolderExist(result))
+                if (!sharePoint.FolderExist(result))
                 {
-                    ftpClient.CreateNestedFolder(library, result);
+                    sharePoint.CreateNestedFolder(library, result);
                 }
                 // "*" keeps the input file's name part and ".*" keeps its extension.
                 if (fileNameWithoutExt.Equals("*"))
@@ -227,24 +227,24 @@ namespace BelveNex.Plugins.SharePoint.Runtime
         /// position, and '*' takes the rest of the name. For example "a?c" with "xyz.txt" gives
         /// "ayc.txt".
         /// </summary>
-        public static string ResolveFileName(string regExpr, string fileName)
+        public static string ResolveFileName(string pattern, string fileName)
         {
             StringBuilder sb = new StringBuilder();
             try
             {
                 // With no extension in the pattern, the file's extension is appended, so the
                 // result keeps it.
-                if (!Path.HasExtension(regExpr))
+                if (!Path.HasExtension(pattern))
                 {
-                    regExpr += Path.GetExtension(fileName);
+                    pattern += Path.GetExtension(fileName);
                 }
                 fileName = Path.GetFileNameWithoutExtension(fileName);
                 bool belongToName = true;
 
                 int insertIndex = 0;
-                for (int i = 0; i < regExpr.Length; i++)
+                for (int i = 0; i < pattern.Length; i++)
                 {
-                    if (regExpr[i] == '?')
+                    if (pattern[i] == '?')
                     {
                         // A '?' past the end of the name adds nothing.
                         if (belongToName && i < fileName.Length)
@@ -253,9 +253,9 @@ namespace BelveNex.Plugins.SharePoint.Runtime
                             insertIndex++;
                         }
                     }
-                    else if (regExpr[i] == '*')
+                    else if (pattern[i] == '*')
                     {
-                        if (belongToName && i < fileName.Length && !regExpr.EndsWith("*"))
+                        if (belongToName && i < fileName.Length && !pattern.EndsWith("*"))
                         {
                             sb.Append(fileName.Substring(insertIndex, fileName.Length - i));
                             insertIndex = insertIndex + (fileName.Length - i);
@@ -270,7 +270,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime
                     }
                     else
                     {
-                        sb.Insert(insertIndex, regExpr[i]);
+                        sb.Insert(insertIndex, pattern[i]);
                         insertIndex++;
                     }
                 }
