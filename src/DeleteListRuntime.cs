@@ -21,7 +21,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
 
         protected override void ExecuteStep(ExecuteArgs arg)
         {
-            #region Initalization
+            #region Initialization
 
             DeleteListBinder binder = arg.Binder as DeleteListBinder;
 

@@ -36,7 +36,7 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
             Log(R.ActivityRunningSharePointDescribeList, listTitle, resultDataset);
 
 
-            //setup the sever
+            //setup the server
             ServerConstruct construct = GetSharePointServer(binder);
             Progress = 30;
 

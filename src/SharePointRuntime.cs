@@ -237,40 +237,38 @@ namespace BelveNex.Plugins.SharePoint.Runtime.Activities.SharePoint
                 }
             }
 
+            if (message.Contains("the method or operation is not implemented"))
             {
-                if (message.Contains("the method or operation is not implemented"))
+                // Add Attachment gets its own not-supported text; every other activity gets
+                // the generic one.
+                if (args.Activity != Resources.Plugins.SharePoint.R.ActivityLabelSharePointAddAttachment)
                 {
-                    // Add Attachment gets its own not-supported text; every other activity gets
-                    // the generic one.
-                    if (args.Activity != Resources.Plugins.SharePoint.R.ActivityLabelSharePointAddAttachment)
-                    {
-                        throw new ActivityException(SharePointError.ErrorActivityNotSupported,
-                            Resources.Plugins.SharePoint.R.ErrorActivityNotSupported_f, args.Activity);
-                    }
-
                     throw new ActivityException(SharePointError.ErrorActivityNotSupported,
-                        Resources.Plugins.SharePoint.R.ErrorActivityNotSupported_f1, args.Activity);
+                        Resources.Plugins.SharePoint.R.ErrorActivityNotSupported_f, args.Activity);
                 }
 
-                if (message.Contains("msoidclil.dll"))
-                {
-                    throw new ActivityException(SharePointError.ErrorSPError,
-                        Resources.Plugins.SharePoint.R.ErrorSPError_f,Resources.Plugins.SharePoint.R.SharePointOnlineNotSupported);
-                }
-
-                if (message.Contains("could not load file or assembly 'microsoft.sharepoint") || message.Contains("microsoft sharepoint is not supported in 32-bit process"))
-                {
-                    throw new ActivityException(SharePointError.ErrorSPError,
-                       Resources.Plugins.SharePoint.R.ErrorSPError_f, Resources.Plugins.SharePoint.R.InfoSharePointServer);
-                }
-
-                // Fallback for unmatched messages: the original-case text is kept and newlines are
-                // flattened to spaces.
-                string errorMsg = e.Message.Replace("\n", " ");
-                throw new ActivityException(SharePointError.ErrorSPError,
-                                            Resources.Plugins.SharePoint.R.ErrorSPError_f,
-                                            errorMsg);
+                throw new ActivityException(SharePointError.ErrorActivityNotSupported,
+                    Resources.Plugins.SharePoint.R.ErrorActivityNotSupported_f1, args.Activity);
             }
+
+            if (message.Contains("msoidclil.dll"))
+            {
+                throw new ActivityException(SharePointError.ErrorSPError,
+                    Resources.Plugins.SharePoint.R.ErrorSPError_f,Resources.Plugins.SharePoint.R.SharePointOnlineNotSupported);
+            }
+
+            if (message.Contains("could not load file or assembly 'microsoft.sharepoint") || message.Contains("microsoft sharepoint is not supported in 32-bit process"))
+            {
+                throw new ActivityException(SharePointError.ErrorSPError,
+                   Resources.Plugins.SharePoint.R.ErrorSPError_f, Resources.Plugins.SharePoint.R.InfoSharePointServer);
+            }
+
+            // Fallback for unmatched messages: the original-case text is kept and newlines are
+            // flattened to spaces.
+            string errorMsg = e.Message.Replace("\n", " ");
+            throw new ActivityException(SharePointError.ErrorSPError,
+                                        Resources.Plugins.SharePoint.R.ErrorSPError_f,
+                                        errorMsg);
         }
 
         /// <summary>
